@@ -1,0 +1,14 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using DraveRa.Insight.Wasm.Shared.Layouts;
+
+namespace DraveRa.Insight.Wasm.Pages.User;
+
+/// <summary>
+/// Attributes here apply to every component in this folder, so each page requires sign-in.
+/// </summary>
+[Authorize]
+[Layout(typeof(DashboardLayout))]
+public class _Imports : ComponentBase
+{
+}
