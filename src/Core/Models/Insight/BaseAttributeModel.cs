@@ -1,4 +1,3 @@
-using DraveRa.Core.Attributes;
 using System;
 
 #nullable enable

@@ -1,6 +1,4 @@
-using DraveRa.Core.Attributes;
 using DraveRa.Core.Models;
-using DraveRa.Core.Processes;
 using DraveRa.Core.Utility;
 using System;
 using System.ComponentModel.DataAnnotations;

@@ -1,7 +1,5 @@
 using DraveRa.Core;
-using DraveRa.Core.Attributes;
 using DraveRa.Core.Models;
-using DraveRa.Core.Properties;
 using DraveRa.Core.Utility;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using DraveRa.Core.Attributes;
-using DraveRa.Core.Properties;
 using System;
 using System.ComponentModel.DataAnnotations;
 

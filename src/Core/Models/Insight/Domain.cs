@@ -1,5 +1,4 @@
 using DraveRa.Core.Models;
-using DraveRa.Core.Properties;
 using DraveRa.Core.Utility;
 using System;
 using System.ComponentModel.DataAnnotations;

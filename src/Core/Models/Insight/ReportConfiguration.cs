@@ -1,7 +1,6 @@
 using DraveRa.Core;
 using DraveRa.Core.Models;
 using Microsoft.Extensions.Configuration;
-using Syncfusion.Licensing;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;

@@ -2,7 +2,7 @@ using AutoMapper;
 using DraveRa.Core.DataTransfers;
 using DraveRa.Core.Models.Insight.Map;
 using DraveRa.Core.Views.Map.Google.Coordinates;
-using DraveRa.Insight.Wasm.Resources;
+using static DraveRa.Insight.Wasm.Resources;
 
 namespace DraveRa.Core.Services.Insight;
 

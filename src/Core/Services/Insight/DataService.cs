@@ -1,5 +1,4 @@
 using AutoMapper;
-using DraveRa.AppService.DataContracts.MobileServices;
 using DraveRa.Core.DataTransfers;
 using System;
 using System.Collections.Generic;
@@ -9,58 +8,6 @@ using System.Threading.Tasks;
 
 namespace DraveRa.Core.Services.Insight
 {
-    public interface IDataService
-    {
-        Task<IEnumerable<UserProfile>> GetUserProfile();
-        Task<IEnumerable<UserLicense>> GetUserLicense();
-        Task UpdateUserLicense(UserLicense userLicense);
-        Task<IEnumerable<UserFilter>> InitUserFilters(string contactId);
-        Task<IEnumerable<UserFilter>> GetUserFilterByGroup(string contactId, FilterGroup group, string filter, int? skip = default, int? take = default, bool? mode = default);
-        Task InsertUserFilter(UserFilter userFilter);
-        Task UpdateUserFilter(UserFilter userFilter);
-        Task<IEnumerable<SiteFilter>> GetSiteFilters(bool? mode = default);
-        Task<IEnumerable<SiteFilter>> GetSiteFilterByCategory(string category);
-        Task InsertDashboardLog(string dashboardId, string parameters);
-        Task InsertReportLog(string parameters);
-        Task InsertUpgradeLog();
-        Task InsertResourceLog(string resourceId);
-        Task<Company> GetCompanyById(string id);
-        Task<IEnumerable<Company>> GetCompany(string filter);
-        Task<IEnumerable<Contact>> GetContact(bool isInternal, string filter, int? skip = default, int? take = default);
-        Task InsertContact(Contact contact);
-        Task UpdateContact(Contact contact);
-        Task DeleteContact(string id);
-        Task<Site> GetSiteById(string id);
-        Task<IEnumerable<SiteDetail>> GetSiteDetail(string siteId);
-        Task<IEnumerable<Document>> GetDocument(string documentId);
-        Task<Report> GetReportById(string id);
-        Task<IEnumerable<Report>> GetReport(string category, bool onlyDetailed, string companyId);
-        Task<RenderContent> RenderFile(RenderContext contextData);
-        Task<IEnumerable<Risk>> GetRisks();
-        Task<IEnumerable<Risk>> GetRisk(string riskId);
-        Task<IEnumerable<RiskCompany>> GetRiskCompany(string filter, int? skip = default, int? take = default);
-        Task<IEnumerable<CompanyRisk>> GetCompanyRiskByRisk(string riskId);
-        Task<IEnumerable<MeasureGroup>> GetMeasureGroup(int? groupId = default);
-        Task<IEnumerable<MeasureValue>> GetMeasureValue(string measureId, string riskId = null, string companyId = null, bool isGrouped = true, bool isStacked = false, bool isLabeled = false, bool isCounted = true);
-        Task<IEnumerable<Incident>> GetIncidentCurrent();
-        Task<Incident> GetIncidentById(string id);
-        Task<IEnumerable<Forecast>> GetForecastCurrent();
-        Task<Forecast> GetForecastById(string id);
-        Task<IEnumerable<Story>> GetStoryByGroup(StoryGroup group, string filter, DateTime? startDate = default, DateTime? endDate = default, int? skip = default, int? take = default);
-        Task<IEnumerable<Story>> GetStoryByEntity(string entityId);
-        Task<Story> GetStoryById(string id);
-        Task InsertStoryFeedback(string eventId, bool isRelevant);
-        Task<IEnumerable<GeoEntity>> GetGeoEntity(string boundary, bool onlyConflicts, bool onlyShippings, bool onlyLocals);
-        Task<IEnumerable<GeoIncident>> GetGeoIncident(string boundary, bool onlyWithSites, bool onlyNoSites);
-        Task<IEnumerable<ForecastIncident>> GetForecastIncident(string boundary, bool onlyWithSites, bool onlyNoSites);
-        Task<IEnumerable<ForecastIncident>> GetForecastIncident(string eventId);
-        Task<IEnumerable<GeoIncident>> GetHistoryIncident(string boundary);
-        Task<IEnumerable<GeoGroup>> GetGeoArea(string boundary, int groupId, int measureId);
-        Task<IEnumerable<GeoSummary>> GetAreaSummarById(string areaId, int measureId);
-        Task<IEnumerable<GeoSite>> GetGeoSite(string boundary, string eventId);
-        Task<IEnumerable<SiteProximity>> GetSiteProximity(string boundary, bool onlySubcontractor = true, bool onlySubtier = true);
-    }
-
     public class DataService : BaseBackendService, IDataService
     {
         public IMapper Mapper { get; private set; }
@@ -206,7 +153,7 @@ namespace DraveRa.Core.Services.Insight
         /// The company clause is added only for a non-blank companyId. Category and IsDetailed are
         /// always sent.
         /// </summary>
-        public Task<IEnumerable<Report>> GetReport(string category, bool onlyDetailed, string companyId)
+        public Task<IEnumerable<Report>> GetReport(string category, bool onlyDetailed = false, string companyId = null)
             => GetTableData<Report>("Report", $"Category eq '{category}' and IsDetailed eq {onlyDetailed.ToString().ToLower()}" +
                     (!string.IsNullOrWhiteSpace(companyId) ? $" and EntityRef eq '{companyId}'" : string.Empty));
 

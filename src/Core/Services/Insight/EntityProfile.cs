@@ -42,6 +42,9 @@ public class EntityProfile : Profile
 
         CreateMap<RemoteFile, DT.RenderContext>();
 
+        // A blob is rendered from its container as well.
+        CreateMap<Blob, DT.RenderContext>();
+
         CreateMap<RenderNameValue, DT.RenderParameter>();
     }
 }

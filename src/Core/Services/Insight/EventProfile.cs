@@ -1,7 +1,7 @@
 using AutoMapper;
 using DraveRa.Core.Models.Insight;
 using DraveRa.Core.DataTransfers;
-using DraveRa.Insight.Wasm.Resources;
+using static DraveRa.Insight.Wasm.Resources;
 
 namespace DraveRa.Core.Services.Insight;
 

@@ -10,7 +10,6 @@ using DraveRa.Core.Models.Insight;
 
 
 using DataTransfers = DraveRa.Core.DataTransfers;
-using DraveRa.AppService.IServices;
 using Microsoft.AspNetCore.WebUtilities;
 
 namespace DraveRa.Core.Services.Insight
@@ -77,7 +76,7 @@ namespace DraveRa.Core.Services.Insight
         Task<IEnumerable<DataTransfers.Document>> GetDocument(string documentId);
         Task<DataTransfers.Report> GetReportById(string id);
 
-        Task<IEnumerable<DataTransfers.Report>> GetReport(string category, bool onlyDetailed, string companyId);
+        Task<IEnumerable<DataTransfers.Report>> GetReport(string category, bool onlyDetailed = false, string companyId = null);
         Task<DataTransfers.RenderContent> RenderFile(DataTransfers.RenderContext contextData);
 
         Task<IEnumerable<DataTransfers.Risk>> GetRisks();

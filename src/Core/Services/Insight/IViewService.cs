@@ -3,16 +3,13 @@ using System.ComponentModel;
 
 using AutoMapper;
 
-using DraveRa.Core.Models.AppAccess;
 using DraveRa.Core.Models.Insight;
-using DraveRa.Core.Models.Views;
 
 using DataTransfers = DraveRa.Core.DataTransfers;
 using Models = DraveRa.Core.Models;
 using Microsoft.AspNetCore.Components;
 using System.Runtime.CompilerServices;
 using Microsoft.AspNetCore.WebUtilities;
-using DraveRa.AppService.IServices;
 
 namespace DraveRa.Core.Services.Insight
 {

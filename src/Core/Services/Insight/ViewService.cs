@@ -2,7 +2,7 @@ using System;
 using Microsoft.AspNetCore.Components;
 using System.ComponentModel;
 using DraveRa.Core.Models.Insight;
-using DraveRa.Insight.Wasm.Resources;
+using static DraveRa.Insight.Wasm.Resources;
 using System.Collections.Generic;
 using System.Linq;
 
