@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
-using DraveRa.Insight.Wasm.Resources;
+using static DraveRa.Insight.Wasm.Resources;
 using DraveRa.Insight.Wasm.Shared;
 using DraveRa.Insight.Wasm.Shared.Layouts;
 

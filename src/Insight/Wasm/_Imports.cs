@@ -18,7 +18,6 @@ using Syncfusion.Blazor.Charts;
 using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Popups;
-using DraveRa.Insight.Wasm.Views.Reports;
 
 namespace DraveRa.Insight.Wasm
 {

@@ -8,7 +8,6 @@ using Microsoft.JSInterop;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Cards;
 using Syncfusion.Blazor.Spinner;
-using DraveRa.Core.Command;
 using DraveRa.Core.Models.Insight;
 using DraveRa.Core.Utility;
 

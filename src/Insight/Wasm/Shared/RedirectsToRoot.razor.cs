@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.WebUtilities;
 using System;
-using DraveRa.Application.Shared;
 
 namespace DraveRa.Insight.Wasm.Shared
 {
