@@ -42,8 +42,10 @@ public class Authentication : ComponentBase, IDisposable
     protected override void OnInitialized()
     {
         // The message may be null after this call, which is why the IsTry properties use
-        // null-conditional checks.
+        // null-conditional checks. Without a message query, it is the one the authenticator view
+        // hands over in the history entry state.
         _ = this.Navigation.TryGetQueryValue<string>("message", out this.message);
+        this.message ??= this.Navigation.HistoryEntryState;
 
         var identityConfiguration =
             this.Configuration.GetSection(typeof(IdentityConfiguration).Name).Get<IdentityConfiguration>();
@@ -174,6 +176,7 @@ public class Authentication : ComponentBase, IDisposable
         var identityConfiguration =
             this.Configuration.GetSection(typeof(IdentityConfiguration).Name).Get<IdentityConfiguration>();
         _ = this.Navigation.TryGetQueryValue<string>("message", out this.message);
+        this.message ??= e.HistoryEntryState;
 
         if (this.IsTrySignUp)
         {

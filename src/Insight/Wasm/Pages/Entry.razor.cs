@@ -4,6 +4,7 @@ using AutoMapper;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
 using Microsoft.JSInterop;
@@ -100,9 +101,9 @@ public class Entry : ComponentBase
     }
     else
     {
-      // The current address is escaped into returnUrl so the user comes back here, with its query
+      // The current address is the return address, so the user comes back here, with its query
       // string intact, after signing in.
-      this.Navigation.NavigateTo($"authentication/login?returnUrl={Uri.EscapeDataString(this.Navigation.Uri)}");
+      this.Navigation.NavigateToLogin("authentication/login", new InteractiveRequestOptions { Interaction = InteractionType.SignIn, ReturnUrl = this.Navigation.Uri });
     }
   }
 

@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Microsoft.AspNetCore.WebUtilities;
 using System;
 
@@ -20,13 +21,14 @@ namespace DraveRa.Insight.Wasm.Shared
             // restored after login.
             var action = Navigation.GetPath(false).Trim('/');
 
-            var returnUrl = string.Empty;
+            // The return address travels in the navigation's history entry state, where the
+            // authenticator view reads it.
             if (IsPassthrough)
-                returnUrl = $"returnUrl={Uri.EscapeDataString(QueryHelpers.AddQueryString(Navigation.BaseUri + Navigation.GetQueryString(), "action", action))}";
-
-            // Without passthrough the return address is empty and the navigation forces a full
-            // page load.
-            Navigation.NavigateTo($"authentication/login?{returnUrl}", !IsPassthrough);
+                Navigation.NavigateToLogin("authentication/login", new InteractiveRequestOptions { Interaction = InteractionType.SignIn, ReturnUrl = QueryHelpers.AddQueryString(Navigation.BaseUri + Navigation.GetQueryString(), "action", action) });
+            else
+                // Without passthrough the return address is empty and the navigation forces a
+                // full page load.
+                Navigation.NavigateTo("authentication/login", true);
         }
     }
 }

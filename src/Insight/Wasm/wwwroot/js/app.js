@@ -1,0 +1,31 @@
+// The app's own script: the WasmUiHelper functions that the components call through JS interop.
+window.WasmUiHelper = {
+    updateContent: function (id, html) {
+        var element = document.getElementById(id);
+        if (element) element.innerHTML = html || "";
+    },
+    openLink: function (url) {
+        window.open(url, "_blank");
+    },
+    isFullScreenDisabled: function () {
+        return !document.fullscreenEnabled;
+    },
+    isFullScreenActive: function () {
+        return !!document.fullscreenElement;
+    },
+    openFullScreen: function () {
+        return document.documentElement.requestFullscreen();
+    },
+    closeFullScreen: function () {
+        return document.exitFullscreen();
+    },
+    downloadFile: function (fileName, mediaType, content) {
+        var link = document.createElement("a");
+        link.href = URL.createObjectURL(new Blob([content], { type: mediaType || "application/octet-stream" }));
+        link.download = fileName;
+        document.body.appendChild(link);
+        link.click();
+        link.remove();
+        URL.revokeObjectURL(link.href);
+    }
+};
