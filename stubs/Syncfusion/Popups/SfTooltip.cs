@@ -1,6 +1,7 @@
 // Plain stand-in for the Syncfusion Blazor components, written from the app's calls.
 // SfTooltip wraps its target; TooltipTemplates shows the content in a popup inside the same
-// wrapper, so the pointer can move from the target into the popup without closing it.
+// wrapper, so the pointer can move from the target into the popup without closing it. A popup
+// beside its target is fixed at the wrapper's edge, so a clipping grid cell does not hide it.
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -49,7 +50,12 @@ public class SfTooltip : ComponentBase, IDisposable
     {
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", $"e-tooltip {CssClass}".Trim());
-        builder.AddAttribute(2, "style", "position:relative;display:inline-block");
+        builder.AddAttribute(2, "style", Position switch
+        {
+            Position.RightCenter => "display:inline-flex;align-items:center;justify-content:flex-end",
+            Position.LeftCenter => "display:inline-flex;align-items:center",
+            _ => "position:relative;display:inline-block"
+        });
         if (OnClick)
             builder.AddAttribute(3, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Change(!IsOpen, 0)));
         else
@@ -66,11 +72,12 @@ public class SfTooltip : ComponentBase, IDisposable
         builder.CloseElement();
     }
 
-    internal string PopupStyle() => "position:absolute;z-index:1000;width:max-content;max-width:90vw;background:#fff;border:1px solid #ccc;box-shadow:0 2px 8px rgba(0,0,0,.2);" + Position switch
+    internal string PopupStyle() => "z-index:1000;width:max-content;max-width:90vw;white-space:normal;background:#fff;border:1px solid #ccc;box-shadow:0 2px 8px rgba(0,0,0,.2);" + Position switch
     {
-        Position.RightCenter => Invariant($"left:100%;top:50%;transform:translate({OffsetX}px,calc(-50% + {OffsetY}px))"),
-        Position.LeftCenter => Invariant($"right:100%;top:50%;transform:translate({OffsetX}px,calc(-50% + {OffsetY}px))"),
-        _ => Invariant($"top:100%;left:50%;transform:translate(calc(-50% + {OffsetX}px),{OffsetY}px)")
+        // Fixed with no offsets: placed where the wrapper's flex alignment puts it, then moved out.
+        Position.RightCenter => Invariant($"position:fixed;max-width:32rem;transform:translate(calc(100% + {OffsetX}px),{OffsetY}px)"),
+        Position.LeftCenter => Invariant($"position:fixed;max-width:32rem;transform:translate(calc(-100% + {OffsetX}px),{OffsetY}px)"),
+        _ => Invariant($"position:absolute;top:100%;left:50%;transform:translate(calc(-50% + {OffsetX}px),{OffsetY}px)")
     };
 
     public void Dispose() => pending?.Cancel();

@@ -50,9 +50,9 @@ public class Story : BaseAttributeModel
 
     public bool IsRelevantOrIrrelevant => IsRelevant.GetValueOrDefault();
 
-    public string RelevantLabel => $"Good ({RelevantCount})";
+    public string RelevantLabel => $"({RelevantCount})";
 
-    public string IrrelevantLabel => $"Irrelevant ({IrrelevantCount})";
+    public string IrrelevantLabel => $"({IrrelevantCount})";
 
     public string CreatedOnLabel => CreatedOn.ToString("dd MMM yyyy", CultureInfo.CurrentCulture);
 

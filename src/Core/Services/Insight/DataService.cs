@@ -252,8 +252,8 @@ namespace DraveRa.Core.Services.Insight
             => GetTableRow<Forecast>("Forecast", id);
 
         /// <summary>
-        /// Dates are sent as quoted eight-digit year-month-day strings and are compared for
-        /// equality, not as a range. The title search is added last, with " and ".
+        /// Dates are sent as quoted eight-digit year-month-day strings; the backend takes them as
+        /// a window on the story's date. The title search is added last, with " and ".
         /// </summary>
         public Task<IEnumerable<Story>> GetStoryByGroup(StoryGroup group, string filter, DateTime? startDate = default,
             DateTime? endDate = default, int? skip = default, int? take = default)

@@ -302,6 +302,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
                     tooltipBuilder.AddAttribute(131, "class", "item-action");
                     // The title's font size follows the dashboard's configured value size.
                     tooltipBuilder.AddAttribute(132, "style", $"font-size:{dashboard.ValueSize};");
+                    tooltipBuilder.AddAttribute(135, "onclick", EventCallback.Factory.Create(this, () => OnStoryShown(story)));
                     tooltipBuilder.AddContent(133, story?.Title);
                     tooltipBuilder.CloseElement();
                 };
