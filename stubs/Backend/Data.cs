@@ -24,7 +24,22 @@ public sealed class Store
         {
             tables[name] = rows!.AsArray().Select(r => (JsonObject)r!.DeepClone()).ToList();
         }
+
+        // A date written "today-N" is N days before the day the store loads, at noon UTC, so the
+        // rows stay as recent as the feeds they stand for.
+        foreach (var row in tables.Values.SelectMany(v => v))
+        {
+            foreach (var (field, value) in row.ToList())
+            {
+                if (Json.Text(value) is { } text && Relative.Match(text) is { Success: true } match)
+                {
+                    row[field] = new DateTimeOffset(DateTime.UtcNow.Date.AddHours(12).AddDays(int.Parse(match.Groups[1].Value)), TimeSpan.Zero).ToString("O");
+                }
+            }
+        }
     }
+
+    private static readonly Regex Relative = new(@"^today([+-]\d+)$");
 
     public bool Has(string table) => tables.ContainsKey(table);
 
