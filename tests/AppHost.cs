@@ -52,6 +52,8 @@ public abstract class AppHost : BunitContext, IAsyncLifetime
         await backend.StartAsync();
 
         JSInterop.Mode = JSRuntimeMode.Loose;
+        // Pages read their rows after the first render; a busy machine needs more than the default second.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         // Signing in and out leave the app for the sign-in service, whose pages are not part of a test.
         var redirect = new RemoteAuthenticationResult<RemoteAuthenticationState> { Status = RemoteAuthenticationStatus.Redirect };
         JSInterop.Setup<RemoteAuthenticationResult<RemoteAuthenticationState>>("AuthenticationService.signIn", _ => true).SetResult(redirect);

@@ -2,7 +2,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Resources;
+using static DraveRa.Insight.Wasm.Resources;
 using DraveRa.Core.Models.Insight;
 using DraveRa.Core.Services.Insight;
 using Syncfusion.Blazor.Buttons;

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
-using Resources;
+using static DraveRa.Insight.Wasm.Resources;
 using DraveRa.Core;
 using DraveRa.Core.Models.Insight;
 using DraveRa.Core.Utility;
@@ -22,6 +22,7 @@ public partial class Settings
     #region Members
     /*===============Fields===============*/
     private string contactId = string.Empty;
+    private string pageHeader = string.Empty;
 
     /// <summary>
     /// Index of the active tab in the companies panel; also stored as the profile's FilterGroup, so
@@ -41,7 +42,7 @@ public partial class Settings
         // base.OnInitialized may reset the back route and header, so both are saved first and put
         // back afterwards.
         var backRoute = ViewService.BackRoute;
-        var pageHeader = ViewService.PageHeader;
+        pageHeader = ViewService.PageHeader;
         base.OnInitialized();
         ViewService.BackRoute = backRoute;
         ViewService.PageHeader = pageHeader;
@@ -52,7 +53,7 @@ public partial class Settings
         // With no id the page shows the signed-in user's own settings, so no back route or header
         // is kept.
         ViewService.BackRoute = string.IsNullOrWhiteSpace(Id) ? string.Empty : ViewService.BackRoute;
-        ViewService.PageHeader = string.IsNullOrWhiteSpace(Id) ? string.Empty : Labels.HeaderSettings.Value.TryFormat(ViewService.PageHeader);
+        ViewService.PageHeader = string.IsNullOrWhiteSpace(Id) ? string.Empty : Labels.HeaderSettings.Value.TryFormat(pageHeader);
         contactId = string.IsNullOrWhiteSpace(Id) ? PageContext.UserProfile.ContactId : Id;
         categorySelected = PageContext?.UserProfile.FilterGroup ?? (int)FilterGroup.Company;
     }

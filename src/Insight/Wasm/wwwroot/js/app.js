@@ -4,6 +4,10 @@ window.WasmUiHelper = {
         var element = document.getElementById(id);
         if (element) element.innerHTML = html || "";
     },
+    bottomToolbar: function () {
+        // A grid's minor toolbar (the select-all buttons) goes below its rows.
+        document.querySelectorAll(".e-grid > .minorToolbar").forEach(function (e) { e.style.order = 1; });
+    },
     openLink: function (url) {
         window.open(url, "_blank");
     },
