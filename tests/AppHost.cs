@@ -86,6 +86,11 @@ public abstract class AppHost : BunitContext, IAsyncLifetime
     protected IEnumerable<string> Contents => JSInterop.Invocations["WasmUiHelper.updateContent"].Select(v => v.Arguments[1]?.ToString() ?? string.Empty);
 
     /// <summary>
+    /// Clicks or types on the page; a render in between makes the found element stale, so it is tried again.
+    /// </summary>
+    protected static void Act(IRenderedComponent<Wasm.App> app, Action action) => app.WaitForAssertion(action);
+
+    /// <summary>
     /// Opens the app at the address, signed in as the user, or anonymous without one.
     /// </summary>
     protected IRenderedComponent<Wasm.App> Open(string uri, string userId = null)

@@ -21,9 +21,9 @@ public class SettingsTests : AppHost
         var app = Open("settings", Full);
         app.WaitForAssertion(() => Assert.Equal(4, app.FindAll(".e-grid")[0].QuerySelectorAll("tr.e-row").Length));
 
-        app.Find("input[placeholder='Enter name or category']").Change("metal");
+        Act(app, () => app.Find("input[placeholder='Enter name or category']").Change("metal"));
         app.WaitForAssertion(() => Assert.Equal("Northwind Metals", app.FindAll(".e-grid")[0].QuerySelector("tr.e-row")!.TextContent.Trim()));
-        app.FindAll(".e-grid")[0].QuerySelector("tr.e-row input")!.Change(false);
+        Act(app, () => app.FindAll(".e-grid")[0].QuerySelector("tr.e-row input")!.Change(false));
 
         await app.WaitForAssertionAsync(async () => Assert.False((await Filters(FullContact, 0)).Single(f => f.Name == "Northwind Metals").IsSelected));
         Assert.All((await Filters(FullContact, 0)).Where(f => f.Name != "Northwind Metals"), f => Assert.True(f.IsSelected));
@@ -35,7 +35,7 @@ public class SettingsTests : AppHost
         var app = Open("settings", Full);
         app.WaitForAssertion(() => Assert.Equal(4, app.FindAll(".e-grid")[0].QuerySelectorAll("tr.e-row input:checked").Length));
 
-        app.Find("button[title='Deselect all items']").Click();
+        Act(app, () => app.Find("button[title='Deselect all items']").Click());
 
         app.WaitForAssertion(() => Assert.Empty(app.FindAll(".e-grid")[0].QuerySelectorAll("tr.e-row input:checked")));
         Assert.All(await Filters(FullContact, 0), f => Assert.False(f.IsSelected));
@@ -50,7 +50,7 @@ public class SettingsTests : AppHost
         app.WaitForAssertion(() => Assert.Equal(local.ToString("hh tt " + TimeZoneInfo.Local.StandardName), app.Find("select.e-timepicker option[selected]").TextContent));
         app.WaitForAssertion(() => Assert.Contains(app.FindAll(".e-groupcaptionrow"), r => r.TextContent.Trim() == "Disaster (2)"));
 
-        app.Find("select.e-timepicker").Change("14");
+        Act(app, () => app.Find("select.e-timepicker").Change("14"));
 
         await app.WaitForAssertionAsync(async () => Assert.Equal(14, (await Filters(FullContact, 2)).Single(f => f.Name == "Daily digest").Value));
         Assert.Equal(TimeZoneConverter.TZConvert.IanaToWindows(TimeZoneInfo.Local.Id), (await Filters(FullContact, 2)).Single(f => f.Name == "Daily digest").Text);
@@ -61,10 +61,10 @@ public class SettingsTests : AppHost
     {
         var app = Open("settings", Full);
         app.WaitForElement("tr.e-row");
-        app.Find("button[title='Change password']").Click();
+        Act(app, () => app.Find("button[title='Change password']").Click());
         app.WaitForAssertion(() => Assert.StartsWith("https://localhost/tenant/oauth2/v2.0/authorize?client_id=insight-client&p=b2c_1_reset&", Navigation.Uri));
 
-        app.Find("button[title='Log out']").Click();
+        Act(app, () => app.Find("button[title='Log out']").Click());
         app.WaitForAssertion(() => Assert.EndsWith("/authentication/logout", Navigation.Uri));
     }
 }

@@ -58,7 +58,7 @@ public class SignInTests : AppHost
         var app = Open("", Terms);
         app.WaitForElement("#serviceTermsNote");
         app.FindAll("button.e-btn")[1].Click();
-        Assert.Equal("http://localhost/authentication/logout", Navigation.Uri);
+        app.WaitForAssertion(() => Assert.Equal("http://localhost/authentication/logout", Navigation.Uri));
 
         var loggedOut = Open("authentication/logged-out");
         loggedOut.WaitForAssertion(() => Assert.Contains("You are logged out.", Contents));

@@ -13,7 +13,6 @@ using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Navigations;
 using Syncfusion.Blazor.Popups;
 
-using DraveRa.AppService.DataTransfers;
 using DraveRa.Core.Models.Insight;
 using DraveRa.Core.Utility;
 using DraveRa.Insight.Wasm.Shared;
@@ -42,6 +41,8 @@ namespace DraveRa.Insight.Wasm.Pages.Manager
         protected override async Task OnInitializedAsync()
         {
             base.OnInitialized();
+            // The flag is set before the first await, whose render would otherwise build the grid.
+            OnParametersSet();
 
             ViewService.Reports = await RetrieveReports(dashboard.ReportCategory);
         }
@@ -56,7 +57,7 @@ namespace DraveRa.Insight.Wasm.Pages.Manager
         private void OnRowBound(RowDataBoundEventArgs<Contact> args)
         {
             // Inactive users stay in the list, marked with the "inactive" CSS class.
-            if (!args.Data.IsActiveUser) { args.Row.AddClass("inactive"); }
+            if (!args.Data.IsActiveUser) { args.Row.AddClass(new[] { "inactive" }); }
         }
 
         private async Task OnCommandClicked(CommandClickEventArgs<Contact> args)

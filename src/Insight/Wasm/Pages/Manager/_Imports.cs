@@ -8,11 +8,7 @@ using Microsoft.AspNetCore.Components.WebAssembly.Http;
 using Microsoft.JSInterop;
 using DraveRa.Insight.Wasm;
 using DraveRa.Insight.Wasm.Shared;
-using DraveRa.Insight.Wasm.Shared.Event;
-using DraveRa.Insight.Wasm.Shared.Models;
-using DraveRa.Insight.Wasm.Shared.Exceptions;
 using Microsoft.AspNetCore.Authorization;
-using DraveRa.Insight.Wasm.Shared.EditComponent;
 namespace DraveRa.Insight.Wasm.Pages.Manager
 {
     /// <summary>
