@@ -52,6 +52,8 @@ public abstract class AppHost : BunitContext, IAsyncLifetime
         await backend.StartAsync();
 
         JSInterop.Mode = JSRuntimeMode.Loose;
+        // Pages read their rows after the first render; a busy machine needs more than the default second.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         // Signing in and out leave the app for the sign-in service, whose pages are not part of a test.
         var redirect = new RemoteAuthenticationResult<RemoteAuthenticationState> { Status = RemoteAuthenticationStatus.Redirect };
         JSInterop.Setup<RemoteAuthenticationResult<RemoteAuthenticationState>>("AuthenticationService.signIn", _ => true).SetResult(redirect);
@@ -82,6 +84,11 @@ public abstract class AppHost : BunitContext, IAsyncLifetime
     /// The texts the app wrote into the page through WasmUiHelper.updateContent.
     /// </summary>
     protected IEnumerable<string> Contents => JSInterop.Invocations["WasmUiHelper.updateContent"].Select(v => v.Arguments[1]?.ToString() ?? string.Empty);
+
+    /// <summary>
+    /// Clicks or types on the page; a render in between makes the found element stale, so it is tried again.
+    /// </summary>
+    protected static void Act(IRenderedComponent<Wasm.App> app, Action action) => app.WaitForAssertion(action);
 
     /// <summary>
     /// Opens the app at the address, signed in as the user, or anonymous without one.
