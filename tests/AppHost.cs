@@ -51,6 +51,8 @@ public abstract class AppHost : BunitContext, IAsyncLifetime
         backend = Backend.Server.Build([], b => b.WebHost.UseTestServer());
         await backend.StartAsync();
 
+        // The pages load through the backend in process, which takes longer than a second when the tests run in parallel.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         JSInterop.Mode = JSRuntimeMode.Loose;
         // Signing in and out leave the app for the sign-in service, whose pages are not part of a test.
         var redirect = new RemoteAuthenticationResult<RemoteAuthenticationState> { Status = RemoteAuthenticationStatus.Redirect };

@@ -23,6 +23,16 @@ public class SignInTests : AppHost
     }
 
     [Fact]
+    public void An_anonymous_visit_to_a_page_signs_in_with_the_page_as_the_action()
+    {
+        Open("prevent");
+
+        var login = JsonDocument.Parse(Navigation.HistoryEntryState!).RootElement;
+        Assert.Equal("http://localhost/authentication/login", Navigation.Uri);
+        Assert.Equal("http://localhost/?action=prevent", login.GetProperty("returnUrl").GetString());
+    }
+
+    [Fact]
     public async Task Accepting_the_terms_logs_them_stores_the_licence_and_lands_on_the_action()
     {
         var app = Open("?action=news", Terms);

@@ -337,7 +337,7 @@ public static class Tables
             rows.ForEach(r => csv.AppendLine(string.Join(",", columns.Select(k => Cell(Text(r, k))))));
             content = csv.ToString();
             type = "text/csv";
-            file = Path.GetFileNameWithoutExtension(Field("FileName") ?? Text(report, "FileName") ?? key) + Field("FileNameSuffix") + ".csv";
+            file = Path.GetFileNameWithoutExtension(Field("FileName") ?? Text(report, "FileName") ?? key) + (Field("FileNameSuffix") is { } suffix ? " " + suffix : "") + ".csv";
         }
         q.HttpContext.Response.Headers.ContentLocation = $"{q.Scheme}://{q.Host}/files/{Uri.EscapeDataString(file)}";
         return Results.Bytes(Encoding.UTF8.GetBytes(content), type);

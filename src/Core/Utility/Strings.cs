@@ -26,6 +26,18 @@ public static class Strings
     }
 
     /// <summary>
+    /// The prefix, then "by" the person and "on" the date where known, e.g. "It was submitted by
+    /// Ann on 3/1/2025".
+    /// </summary>
+    public static string FormatWhoWhen(string who, DateTimeOffset? when, string prefix, IFormatProvider culture)
+    {
+        var by = string.IsNullOrWhiteSpace(who) ? string.Empty : $" by {who}";
+        var on = when == null ? string.Empty : string.Format(culture, " on {0:d}", when.Value.LocalDateTime);
+
+        return $"{prefix}{by}{on}";
+    }
+
+    /// <summary>
     /// True when "@host" is the domain itself; a trusted domain also takes its sub-domains.
     /// </summary>
     public static bool IsDomainInAddress(string atHost, string domainId, bool isTrusted)

@@ -53,8 +53,14 @@ public abstract class ChartPart : ComponentBase, IDisposable
 internal sealed class ChartCanvas : ComponentBase
 {
     [Parameter] public Func<string>? Markup { get; set; }
+    /// <summary>Draws instead of Markup, where parts of the drawing take clicks.</summary>
+    [Parameter] public Action<RenderTreeBuilder>? Render { get; set; }
     internal void Redraw() => _ = InvokeAsync(StateHasChanged);
-    protected override void BuildRenderTree(RenderTreeBuilder builder) => builder.AddMarkupContent(0, Markup?.Invoke());
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        if (Render is not null) Render(builder);
+        else builder.AddMarkupContent(0, Markup?.Invoke());
+    }
 }
 
 internal static class Draw
@@ -132,7 +138,7 @@ internal static class Draw
     }
 
     /// <summary>The chart's configuration tags, then its drawing.</summary>
-    internal static void Chart(RenderTreeBuilder builder, string cssClass, string? width, string? height, ChartState state, RenderFragment? content, Func<string> markup)
+    internal static void Chart(RenderTreeBuilder builder, string cssClass, string? width, string? height, ChartState state, RenderFragment? content, Func<string>? markup, Action<RenderTreeBuilder>? render = null)
     {
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", cssClass);
@@ -140,6 +146,7 @@ internal static class Draw
         Cascade(builder, 3, state, content);
         builder.OpenComponent<ChartCanvas>(7);
         builder.AddComponentParameter(8, "Markup", markup);
+        builder.AddComponentParameter(10, "Render", render);
         builder.AddComponentReferenceCapture(9, canvas => state.Canvas = (ChartCanvas)canvas);
         builder.CloseComponent();
         builder.CloseElement();

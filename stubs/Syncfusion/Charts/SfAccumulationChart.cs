@@ -1,10 +1,11 @@
 // Plain stand-in for the Syncfusion Blazor components, written from the app's calls.
 // SfAccumulationChart draws its series as an SVG pie or donut with a title, a plain-text
-// legend, outside or inside data labels and native tooltips.
+// legend, outside or inside data labels, native tooltips and clickable slices.
 using System.Collections;
 using System.Text;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 
 namespace Syncfusion.Blazor.Charts;
@@ -30,13 +31,16 @@ public class SfAccumulationChart : ComponentBase
             .Prepend(new object?[] { "X", "Y" }));
 
     protected override void BuildRenderTree(RenderTreeBuilder builder) =>
-        Draw.Chart(builder, "e-accumulationchart", Width, Height, state, ChildContent, Markup);
+        Draw.Chart(builder, "e-accumulationchart", Width, Height, state, ChildContent, null, Render);
 
-    string Markup()
+    /// <summary>The title and legend, then the SVG, whose slices each raise OnPointClick with their row's index.</summary>
+    void Render(RenderTreeBuilder builder)
     {
         const double W = 400, H = 300, cx = W / 2, cy = H / 2;
         var sb = new StringBuilder();
         var series = state.First<AccumulationChartSeries>();
+        var rows = series?.DataSource?.Cast<object>().ToList() ?? new();
+        var events = state.First<AccumulationChartEvents>();
         var points = Draw.Points(series?.DataSource, series?.XName, series?.YName).Where(p => p.Y >= 0).ToList();
         var colors = series?.Palettes is { Length: > 0 } palettes ? palettes : Draw.Palette;
         string Color(int i) => colors[i % colors.Length];
@@ -57,7 +61,12 @@ public class SfAccumulationChart : ComponentBase
         double total = points.Sum(p => p.Y), angle = -Math.PI / 2;
         string At(double r, double a) => $"{Draw.N(cx + r * Math.Cos(a))},{Draw.N(cy + r * Math.Sin(a))}";
 
-        sb.Append($"<svg class=\"e-accumulationchart-svg\" viewBox=\"0 0 {W} {H}\" style=\"flex:1 1 auto;min-height:0;width:100%\">");
+        builder.AddMarkupContent(0, sb.ToString());
+        sb.Clear();
+        builder.OpenElement(1, "svg");
+        builder.AddAttribute(2, "class", "e-accumulationchart-svg");
+        builder.AddAttribute(3, "viewBox", $"0 0 {W} {H}");
+        builder.AddAttribute(4, "style", "flex:1 1 auto;min-height:0;width:100%");
         for (int i = 0; total > 0 && i < points.Count; i++)
         {
             var p = points[i];
@@ -67,7 +76,15 @@ public class SfAccumulationChart : ComponentBase
                 ? $"M{At(outer, angle)} A{Draw.N(outer)},{Draw.N(outer)} 0 {large} 1 {At(outer, end)} L{At(inner, end)} A{Draw.N(inner)},{Draw.N(inner)} 0 {large} 0 {At(inner, angle)} Z"
                 : $"M{Draw.N(cx)},{Draw.N(cy)} L{At(outer, angle)} A{Draw.N(outer)},{Draw.N(outer)} 0 {large} 1 {At(outer, end)} Z";
             var tip = tooltip?.Enable == true ? Draw.Tip(Draw.Fill(tooltip.Format, p, Draw.Text(Draw.Prop(p.Item, series!.TooltipMappingName)))) : "";
-            sb.Append($"<path class=\"e-slice\" d=\"{path}\" fill=\"{Draw.Esc(Color(i))}\" stroke=\"#fff\">{tip}</path>");
+            var index = rows.IndexOf(p.Item);
+            builder.OpenElement(5, "g");
+            if (events is not null)
+            {
+                builder.AddAttribute(6, "style", "cursor:pointer");
+                builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => events.OnPointClick.InvokeAsync(new AccumulationPointEventArgs { PointIndex = index })));
+            }
+            builder.AddMarkupContent(8, $"<path class=\"e-slice\" d=\"{path}\" fill=\"{Draw.Esc(Color(i))}\" stroke=\"#fff\">{tip}</path>");
+            builder.CloseElement();
 
             if (label?.Visible == true && (p.Y != 0 || label.ShowZero))
             {
@@ -78,8 +95,21 @@ public class SfAccumulationChart : ComponentBase
             }
             angle = end;
         }
-        return sb.Append("</svg>").ToString();
+        builder.AddMarkupContent(9, sb.ToString());
+        builder.CloseElement();
     }
+}
+
+/// <summary>The chart's events: a click on a slice.</summary>
+public class AccumulationChartEvents : ChartPart
+{
+    [Parameter] public EventCallback<AccumulationPointEventArgs> OnPointClick { get; set; }
+}
+
+public class AccumulationPointEventArgs
+{
+    /// <summary>The index of the slice's row in the series' DataSource.</summary>
+    public int PointIndex { get; set; }
 }
 
 public class AccumulationChartSeriesCollection : ChartPart { }

@@ -12,7 +12,7 @@ namespace Syncfusion.Blazor.Grids;
 
 /// <summary>
 /// A table of rows from DataSource or from the child SfDataManager's adaptor, drawn from the
-/// GridColumns, with a pager, search, header sorting, group captions and inline editing.
+/// GridColumns, with a pager, search, header sorting, group captions, inline editing and CSV export.
 /// </summary>
 public class SfGrid<TValue> : ComponentBase, IGrid, IDisposable
 {
@@ -32,6 +32,7 @@ public class SfGrid<TValue> : ComponentBase, IGrid, IDisposable
     [Parameter] public double RowHeight { get; set; }
 
     [Inject] private IServiceProvider Services { get; set; } = default!;
+    [Inject] private Microsoft.JSInterop.IJSRuntime JS { get; set; } = default!;
 
     private static readonly MethodInfo Clone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic)!;
 
@@ -97,8 +98,16 @@ public class SfGrid<TValue> : ComponentBase, IGrid, IDisposable
     public Task ShowSpinnerAsync() => Busy(true);
     public Task HideSpinnerAsync() => Busy(false);
 
-    public Task ExportToExcelAsync(ExcelExportProperties excelExportProperties) => Task.CompletedTask;
-    public Task ExportToPdfAsync(PdfExportProperties pdfExportProperties) => Task.CompletedTask;
+    public Task ExportToExcelAsync(ExcelExportProperties excelExportProperties) => ExportAsync(excelExportProperties.FileName);
+    public Task ExportToPdfAsync(PdfExportProperties pdfExportProperties) => ExportAsync(pdfExportProperties.FileName);
+
+    /// <summary>Writes the shown rows' field columns as a CSV file (whatever the type asked for).</summary>
+    private Task ExportAsync(string? fileName)
+    {
+        var columns = config.Columns.Where(c => c.Visible && c.Field is not null).ToList();
+        return Charts.Draw.Download(JS, Path.GetFileNameWithoutExtension(fileName), view.Where(e => e.Item is TValue)
+            .Select(e => columns.Select(c => DataUtil.GetValue(e.Item, c.Field))).Prepend(columns.Select(c => (object?)c.Field)));
+    }
 
     public Task AddRecordAsync()
     {

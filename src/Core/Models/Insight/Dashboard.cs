@@ -11,7 +11,7 @@ public class Dashboard
 
     public IEnumerable<Metric> Metrics { get; set; } = Enumerable.Empty<Metric>();
 
-    public IEnumerable<ListItem> Recommendations { get; set; } = Enumerable.Empty<ListItem>();
+    public IEnumerable<FilterItem> Recommendations { get; set; } = Enumerable.Empty<FilterItem>();
 
     public string SearchPlaceholder { get; set; } = String.Empty;
 

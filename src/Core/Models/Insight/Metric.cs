@@ -73,6 +73,11 @@ public class Metric
     public RiskRating Rating5 { get; set; } = new();
 
     /// <summary>
+    /// One row per risk (Group2) of Values, built by SetTrends.
+    /// </summary>
+    public IEnumerable<Trend> Trends { get; set; } = Enumerable.Empty<Trend>();
+
+    /// <summary>
     /// The categories of the measures, once each, for the category drop-down.
     /// </summary>
     public IEnumerable<ListItem> GetCategories()
@@ -90,4 +95,38 @@ public class Metric
     {
         FileName = String.Join(" ", new[] { Title, category.Label, suffix }.Where(v => !String.IsNullOrWhiteSpace(v)));
     }
+
+    /// <summary>
+    /// Each risk's rating (Value1) in its latest period (Group1) and in the period before.
+    /// </summary>
+    public void SetTrends()
+    {
+        Trends = Values.GroupBy(v => v.Group2Name).Select(g =>
+        {
+            var ratings = g.OrderBy(v => v.Group1Value).ToList();
+            return new Trend
+            {
+                Name = g.Key,
+                Period = ratings[^1].Group1Name,
+                Current = ratings[^1].Value1,
+                Previous = ratings.Count > 1 ? ratings[^2].Value1 : null
+            };
+        }).ToArray();
+    }
+}
+
+/// <summary>
+/// A risk's latest rating and the one before it.
+/// </summary>
+public class Trend
+{
+    public string Name { get; set; } = String.Empty;
+
+    public string Period { get; set; } = String.Empty;
+
+    public long Current { get; set; }
+
+    public long? Previous { get; set; }
+
+    public string Change => Previous == null ? "New" : Current > Previous ? "Higher" : Current < Previous ? "Lower" : "Same";
 }

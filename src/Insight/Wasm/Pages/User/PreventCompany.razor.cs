@@ -4,10 +4,8 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 
 using DraveRa.Core;
-using DraveRa.Core.DataTransfers;
 using DraveRa.Core.Models;
 using DraveRa.Core.Models.Insight;
-using DraveRa.Core.Models.Insight.Dashboard;
 using DraveRa.Core.Utility;
 using DraveRa.Insight.Wasm.Shared;
 using DraveRa.Insight.Wasm.Shared.Layouts;
@@ -61,7 +59,7 @@ public partial class PreventCompany : DashboardPage
     outageMetric = dashboard.Metrics.First(v => v.Id == "outage");
     risksMetric = dashboard.Metrics.First(v => v.Id == "risks");
 
-    ViewService.BackRoute = Navigation.GetPath(withPortPfx: true);
+    ViewService.BackRoute = Navigation.GetPath(true);
   }
 
   protected override async Task OnParametersSetAsync()
@@ -87,7 +85,7 @@ public partial class PreventCompany : DashboardPage
     {
       // Select is lazy, so each report is stamped with the company name suffix and supplier
       // parameter every time the sequence is enumerated.
-      ViewService.Reports = (await RetrieveReports(dashboard.ReportCategory, checkSubmitedStatus: true, companyId)).Select(v =>
+      ViewService.Reports = (await RetrieveReports(dashboard.ReportCategory, onlyDetailed: true, companyId)).Select(v =>
       {
         v.FileNameSuffix = company.Name;
         v.Parameters = new[] { new RenderNameValue { Name = RenderParameter.SupplierId.Name, Value = companyId } };

@@ -35,6 +35,16 @@ public partial class PreventSummary : DashboardPage, IDisposable
 
     private SfGrid<RiskCompany> multiriskTable = null!;
 
+    private Metric sharingMetric = new();
+    private Metric completionMetric = new();
+    private Metric ratingMetric = new();
+    private Metric mitigationMetric = new();
+    private Metric outageMetric = new();
+    /// <summary>
+    /// Created empty so the panel header can bind its title and reports without null checks.
+    /// </summary>
+    private Metric multiriskMetric = new();
+
     #region Component Events
 
     protected override async Task OnInitializedAsync()

@@ -9,6 +9,6 @@ namespace DraveRa.Insight.Wasm.Pages.User;
 /// </summary>
 [Authorize]
 [Layout(typeof(DashboardLayout))]
-public class _Imports : ComponentBase
+public partial class _Imports
 {
 }
