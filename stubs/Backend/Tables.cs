@@ -323,12 +323,10 @@ public static class Tables
             var key = Field("Name") ?? Field("FileName");
             var report = c.Store.Rows("Report").FirstOrDefault(r =>
                 new[] { "Id", "Name", "Title", "FileName" }.Any(f => key is not null && Eq(r[f], key)));
-            if (report is null) return Results.NotFound();
+            if (report is null || Text(report, "Table") is not { } table || !c.Store.Has(table)) return Results.NotFound();
             var parameters = (Get(body, "Parameters") as JsonArray ?? []).OfType<JsonObject>()
                 .Select(p => (Name: Text(p, "Name") ?? "", Value: Text(p, "Value") ?? "")).ToList();
-            var rows = Text(report, "Table") is { } table
-                ? c.Store.Rows(table).Where(r => parameters.All(p => !TryGet(r, p.Name, out var v) || Eq(v, p.Value))).ToList()
-                : [];
+            var rows = c.Store.Rows(table).Where(r => parameters.All(p => !TryGet(r, p.Name, out var v) || Eq(v, p.Value))).ToList();
             var columns = rows.SelectMany(r => r.Select(p => p.Key)).Where(k => rows.All(r => Get(r, k) is not JsonArray and not JsonObject)).Distinct().ToList();
             static string Cell(string? s) => s is not null && s.IndexOfAny([',', '"', '\n']) >= 0 ? $"\"{s.Replace("\"", "\"\"")}\"" : s ?? "";
             var csv = new StringBuilder().AppendLine(Cell(Text(report, "Title") ?? key));

@@ -68,9 +68,10 @@ public class SfTooltip : ComponentBase, IDisposable
 
     internal string PopupStyle() => "position:absolute;z-index:1000;width:max-content;max-width:90vw;background:#fff;border:1px solid #ccc;box-shadow:0 2px 8px rgba(0,0,0,.2);" + Position switch
     {
-        Position.RightCenter => Invariant($"left:100%;top:50%;transform:translate({OffsetX}px,calc(-50% + {OffsetY}px))"),
-        Position.LeftCenter => Invariant($"right:100%;top:50%;transform:translate({OffsetX}px,calc(-50% + {OffsetY}px))"),
-        _ => Invariant($"top:100%;left:50%;transform:translate(calc(-50% + {OffsetX}px),{OffsetY}px)")
+        // Margins rather than a transform, which would pin the fixed toasts of the content inside the popup.
+        Position.RightCenter => Invariant($"left:100%;top:0;margin-left:{OffsetX}px;margin-top:{OffsetY}px"),
+        Position.LeftCenter => Invariant($"right:100%;top:0;margin-right:{-OffsetX}px;margin-top:{OffsetY}px"),
+        _ => Invariant($"top:100%;left:50%;margin-left:{OffsetX}px;margin-top:{OffsetY}px")
     };
 
     public void Dispose() => pending?.Cancel();
