@@ -6,7 +6,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
 using Microsoft.JSInterop;
-using Resources;
+using static DraveRa.Insight.Wasm.Resources;
 using DraveRa.Core.Models.Insight;
 using DraveRa.Core.Services.Insight;
 using DraveRa.Core.Utility;
@@ -154,6 +154,9 @@ namespace DraveRa.Insight.Wasm.Pages
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
+            // MainLayout has no #mainPage, the target of the toasts that the terms download shows.
+            builder.OpenElement(47, "div");
+            builder.AddAttribute(48, "id", "mainPage");
             if (PageContext.UserLicense.IsUpgradeNoteReqiured)
             {
                 RenderMessageBox(builder, 0, false, true, Labels.HeaderContinue.Value,
@@ -173,6 +176,7 @@ namespace DraveRa.Insight.Wasm.Pages
                 RenderMessageBox(builder, 39, false, false, Labels.HeaderContinue.Value,
                     EventCallback.Factory.Create<string>(this, OnUpgradeFinished), RenderUpgradeMessage);
             }
+            builder.CloseElement();
         }
 
         /// <summary>

@@ -27,5 +27,25 @@ window.WasmUiHelper = {
         link.click();
         link.remove();
         URL.revokeObjectURL(link.href);
+    },
+    renderRecaptcha: function (id, siteKey, dotNetRef) {
+        // The reCAPTCHA script is loaded once, from the address in the settings, then draws the box.
+        var render = function () {
+            grecaptcha.render(id, {
+                sitekey: siteKey,
+                callback: function (token) { dotNetRef.invokeMethodAsync("OnSuccess", token); },
+                "expired-callback": function () { dotNetRef.invokeMethodAsync("OnExpired"); },
+                "error-callback": function () { dotNetRef.invokeMethodAsync("OnError", "error"); }
+            });
+        };
+        if (window.grecaptcha) return render();
+        var failed = function () { dotNetRef.invokeMethodAsync("OnError", "The reCAPTCHA script could not be loaded."); };
+        fetch("appsettings.json").then(function (r) { return r.json(); }).then(function (settings) {
+            var script = document.createElement("script");
+            script.src = settings.LicenseConfiguration.GoogleRecaptchaScript;
+            script.onload = render;
+            script.onerror = failed;
+            document.head.appendChild(script);
+        }, failed);
     }
 };
