@@ -77,7 +77,8 @@ public class SfTooltip : ComponentBase, IDisposable
         // Fixed with no offsets: placed where the wrapper's flex alignment puts it, then moved out.
         Position.RightCenter => Invariant($"position:fixed;max-width:32rem;transform:translate(calc(100% + {OffsetX}px),{OffsetY}px)"),
         Position.LeftCenter => Invariant($"position:fixed;max-width:32rem;transform:translate(calc(-100% + {OffsetX}px),{OffsetY}px)"),
-        _ => Invariant($"position:absolute;top:100%;left:50%;transform:translate(calc(-50% + {OffsetX}px),{OffsetY}px)")
+        // Margins rather than a transform, which would pin the fixed toasts of the content inside the popup.
+        _ => Invariant($"position:absolute;top:100%;left:50%;margin-left:{OffsetX}px;margin-top:{OffsetY}px")
     };
 
     public void Dispose() => pending?.Cancel();
