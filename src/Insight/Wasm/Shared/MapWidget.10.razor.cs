@@ -11,7 +11,6 @@ namespace DraveRa.Insight.Wasm.Shared
     using Microsoft.AspNetCore.WebUtilities;
     using DraveRa.Core.Views.Map;
     using DraveRa.Core.Views.Map.Google;
-    using DraveRa.Insight.Wasm.Views.Map;
     using Syncfusion.Blazor.Data;
     using Syncfusion.Blazor.DropDowns;
     using AutoMapper;
@@ -24,15 +23,6 @@ namespace DraveRa.Insight.Wasm.Shared
 
     public partial class MapWidget : ComponentBase, IDisposable
     {
-
-        #region Private Fields
-        private const int ZOOM_DETAILS_FROM = 12;
-        private const int ZOOM_DETAILS_TO   = 15;
-        private const int SEARCH_RADIUS_IN_MILES = 100;
-
-        private GoogleMap map;
-        private MapOptions mapOptions;
-        #endregion Private Fields
 
         #region Protected Methods
 
@@ -263,6 +253,9 @@ namespace DraveRa.Insight.Wasm.Shared
 
             AddFilterToggle(builder, 163, ViewHistoricalDisaster, value => ViewHistoricalDisaster = value, "widget-icon icon-medium map-incidents", Resources.Labels.ViewHistoricalDisaster);
             builder.AddMarkupContent(176, "\r\n                    ");
+            // The footprint row was added after the others, so its numbers follow the last ones used.
+            AddFilterToggle(builder, 388, ViewGeopoliticalFootprint, value => ViewGeopoliticalFootprint = value, "widget-icon icon-medium map-geopolitical", Resources.Labels.ViewGeopoliticalFootprint);
+            builder.AddMarkupContent(401, "\r\n                    ");
             AddFilterToggle(builder, 177, ViewEntityConflicts, value => ViewEntityConflicts = value, "widget-icon icon-medium entity-cnf", Resources.Labels.ViewEntityConflicts);
             builder.AddMarkupContent(190, "\r\n                    ");
             AddFilterToggle(builder, 191, ViewEntityShippings, value => ViewEntityShippings = value, "widget-icon icon-medium entity-shp", Resources.Labels.ViewEntityShippings);

@@ -4,21 +4,18 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Syncfusion.Blazor.Notifications;
 using DraveRa.Core;
-using DraveRa.Core.Extensions;
 using DraveRa.Core.Models;
-using DraveRa.Core.Models.Iframe;
 using DraveRa.Core.Models.Insight;
 using DraveRa.Core.Models.Insight.Map;
-using DraveRa.Core.Services.Integration;
 using DraveRa.Core.Services.Insight;
 using DraveRa.Core.Views.Map;
 using DraveRa.Core.Views.Map.Google;
 using DraveRa.Core.Views.Map.Google.Controls;
 using DraveRa.Core.Views.Map.Google.Coordinates;
 using DraveRa.Core.Views.Map.Google.Drawing;
-using DraveRa.Core.Views.Map.Google.Web.DOM;
 using System.Net.Http;
 using Wkx;
+using Point = Wkx.Point;
 
 namespace DraveRa.Insight.Wasm.Shared
 {
@@ -89,7 +86,7 @@ namespace DraveRa.Insight.Wasm.Shared
 			ZoomControl = true,
 			ZoomControlOptions = new ZoomControlOptions
 			{
-				Position = ControlPosition.RIGHT_TOP
+				Position = ControlPosition.RightTop
 			},
 			Center = new LatLngLiteral(30, 0),
 			Restriction = new MapRestriction

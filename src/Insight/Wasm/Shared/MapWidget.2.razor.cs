@@ -6,26 +6,17 @@ using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Microsoft.Extensions.Configuration;
 using Microsoft.JSInterop;
 using OneOf;
-using DraveRa.Application.Base.Data.Serializer;
 using DraveRa.Core.Constants;
-using DraveRa.Core.DataTransferObjects;
 using DraveRa.Core.DataTransfers;
 using DraveRa.Core.Models.Insight;
-using DraveRa.Core.Models.Insight.Filters;
 using DraveRa.Core.Models.Insight.Map;
-using DraveRa.Core.Models.Insight.Search;
-using DraveRa.Core.Models.Menu;
 using DraveRa.Core.Services;
-using DraveRa.Core.Services.Preference;
 using DraveRa.Core.Utility;
 using DraveRa.Core.Views.Map.Google;
 using DraveRa.Core.Views.Map.Google.Coordinates;
 using DraveRa.Core.Views.Map.Google.Drawing;
-using DraveRa.Core.Views.Map.Google.Geometries;
 using DraveRa.Core.Views.Map.Google.MarkerClusterer;
-using DraveRa.Core.Views.Map.Google.Paths;
 using DraveRa.Core.Views.Map.Google.Places;
-using DraveRa.Insight.Wasm.Data;
 using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Navigations;
@@ -50,7 +41,7 @@ namespace DraveRa.Insight.Wasm.Shared
             // events that fire while the pin is moving.
             DraggingSearchPin = true;
             await ChangeSearchPin(target, e.LatLng).ConfigureAwait(true);
-            await ToggleInfoTip(location: null, draggable: false, target: null).ConfigureAwait(true);
+            await ToggleInfoTip(null).ConfigureAwait(true);
             if (TryGetContext(target, out ShapeContext mapEntity))
             {
                 await ToggleInfoBox(mapEntity, e.LatLng).ConfigureAwait(true);
@@ -76,7 +67,7 @@ namespace DraveRa.Insight.Wasm.Shared
             // Closes the box that OnPinDragged kept open beside the moving pin.
             await ToggleInfoBox().ConfigureAwait(true);
             // An empty keyword reloads site points without a text filter after the pin settles.
-            await FindSitePoints(searchKeyword: "").ConfigureAwait(true);
+            await FindSitePoints(eventId: "").ConfigureAwait(true);
         }
 
         private async Task OnSearchTagsChanged(ChangedEventArgs args)
@@ -125,10 +116,10 @@ namespace DraveRa.Insight.Wasm.Shared
         private async Task OnPlaceChanged()
         {
             PlaceResult? place = await placesAutocomplete.GetPlace().ConfigureAwait(true);
-            // A cleared or unnamed place resets the view but keeps the search shape the user drew.
+            // A cleared or unnamed place resets the view.
             if (place is null || string.IsNullOrWhiteSpace(place?.Name))
             {
-                await ResetView(cleanSearchShape: false).ConfigureAwait(true);
+                await ResetView().ConfigureAwait(true);
             }
             else if (place?.Geometry is null)
             {
@@ -158,7 +149,7 @@ namespace DraveRa.Insight.Wasm.Shared
         {
             // Any open tip is closed before the box opens. In add-pin mode the click is left for
             // pin placement, so no box opens.
-            await ToggleInfoTip(location: null, draggable: false, target: null).ConfigureAwait(true);
+            await ToggleInfoTip(null).ConfigureAwait(true);
             if (AddingSearchPin)
             {
                 return;
@@ -286,16 +277,16 @@ namespace DraveRa.Insight.Wasm.Shared
         // When hover/click on the markers inside a cluster group
         private async Task OnClusterInfoBoxOpened(Core.Views.Map.Google.MarkerClusterer.ClusterEvent e)
         {
-            await ToggleInfoTip(location: null, draggable: false, target: null).ConfigureAwait(true);
+            await ToggleInfoTip(null).ConfigureAwait(true);
 
             // In add-pin mode a cluster click drops the pin at the cluster center, limited to the
             // allowed area, and ends add mode. Otherwise the map zooms to the cluster bounds.
             if (IsFullFeatured && AddingSearchPin)
             {
-                await ToggleSearchPin(value: false).ConfigureAwait(true);
+                await ToggleSearchPin(isSet: false).ConfigureAwait(true);
                 // The radius is redrawn only when a search shape already existed before this
                 // click.
-                await FindSitePoints(RestrictSearchShape(e.Center), SEARCH_RADIUS_IN_MILES, drawRadiusAfter: searchShape is not null)
+                await FindSitePoints(RestrictSearchShape(e.Center), SEARCH_RADIUS_IN_MILES, doAdd: searchShape is not null)
                     .ConfigureAwait(true);
             }
             else
@@ -347,7 +338,7 @@ namespace DraveRa.Insight.Wasm.Shared
             // context where one exists.
             new Task(async () =>
             {
-                string boundary = await GetViewPolygon(useOutBounds: false).ConfigureAwait(true);
+                string boundary = await GetViewPolygon(isFull: false).ConfigureAwait(true);
                 await FindEntityPoints(boundary).ConfigureAwait(true);
             }).Start();
         }
@@ -403,7 +394,7 @@ namespace DraveRa.Insight.Wasm.Shared
         {
             new Task(async () =>
             {
-                string boundary = await GetViewPolygon(useOutBounds: false).ConfigureAwait(true);
+                string boundary = await GetViewPolygon(isFull: false).ConfigureAwait(true);
                 await FindEventPoints(boundary).ConfigureAwait(true);
             }).Start();
         }
@@ -438,7 +429,7 @@ namespace DraveRa.Insight.Wasm.Shared
         {
             new Task(async () =>
             {
-                string boundary = await GetViewPolygon(useOutBounds: false).ConfigureAwait(true);
+                string boundary = await GetViewPolygon(isFull: false).ConfigureAwait(true);
                 await FindGeopoliticalPoints(boundary).ConfigureAwait(true);
             }).Start();
         }
@@ -466,7 +457,7 @@ namespace DraveRa.Insight.Wasm.Shared
             LatLngLiteral location = new (latitude, longitude);
             // A radius of 0 falls back to SEARCH_RADIUS_IN_MILES. Miles are converted to meters
             // for the search pin; for example, 10 miles is about 16093 m.
-            await PrepareSearchPin(location, Spherical.ConvertDistance(radius == 0 ? SEARCH_RADIUS_IN_MILES : radius, Spherical.DistanceUnit.Mile, Spherical.DistanceUnit.Meter), zoomed: true).ConfigureAwait(true);
+            await PrepareSearchPin(location, Spherical.ConvertDistance(radius == 0 ? SEARCH_RADIUS_IN_MILES : radius, Spherical.DistanceUnit.Mile, Spherical.DistanceUnit.Meter), doReset: true).ConfigureAwait(true);
             OneOf<IEnumerable<IEnumerable<LatLngLiteral>>, IEnumerable<LatLngLiteral>> points = PreparePaths(Geometry.Deserialize<WktSerializer>(group.Areas.First().AreaWkt));
             // For a multi-path geometry, the view fits the last path only. A single path is fitted
             // whole.

@@ -38,9 +38,8 @@ using DraveRa.Core.Views.Map.Google;
 using DraveRa.Core.Views.Map.Google.Coordinates;
 using DraveRa.Core.Views.Map.Google.Controls;
 using DraveRa.Core.Views.Map.Google.Drawing;
-using DraveRa.Core.Views.Map.Google.Events;
-using DraveRa.Core.Views.Map.Google.Layers;
-using DraveRa.Insight.Wasm.Resources;
+using static DraveRa.Insight.Wasm.Resources;
+using Point = Wkx.Point;
 
 namespace DraveRa.Insight.Wasm.Shared
 {
@@ -184,7 +183,7 @@ namespace DraveRa.Insight.Wasm.Shared
             return hasChanged;
         }
 
-        private async Task ToggleInfoBox(ShapeContext context, LatLngLiteral? location = null, Marker? anchor = null)
+        private async Task ToggleInfoBox(ShapeContext context = null, LatLngLiteral? location = null, Marker? anchor = null)
         {
             if (infoBox is null)
             {
@@ -231,7 +230,7 @@ namespace DraveRa.Insight.Wasm.Shared
             });
             await infoTip.Open(map.InteropObject, null);
         }
-        private async Task ToggleInfoTip(ShapeType? type, LatLngLiteral? location = null, bool? isDraggable = false, Marker? anchor = null)
+        private async Task ToggleInfoTip(ShapeType? type = null, LatLngLiteral? location = null, bool? isDraggable = false, Marker? anchor = null)
         {
             if (infoTip is null)
             {
@@ -320,7 +319,7 @@ namespace DraveRa.Insight.Wasm.Shared
             {
                 await FilterSitePinsByCategories();
             }
-            await map.InteropObject.ToggleControl(ControlPosition.TopRight, mapView, ShowingViewMenu);
+            await map.InteropObject.ToggleControl(ControlPosition.RightTop, mapView, ShowingViewMenu);
         }
         /// <summary>
         /// Display the filters
@@ -337,7 +336,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 ShowingViewFilters = !ShowingViewFilters;
             }
         }
-        private async Task ToggleViewLegend(bool isSet) => await map.InteropObject.ToggleControl(ControlPosition.Top, mapLegend, isSet);
+        private async Task ToggleViewLegend(bool isSet) => await map.InteropObject.ToggleControl(ControlPosition.BottomRight, mapLegend, isSet);
 
         /// <summary>
         /// Try to get a context (base type of all map objects) from a map object

@@ -89,10 +89,12 @@ namespace DraveRa.Insight.Wasm.Shared
             if (searchLayer?.Markers != null)
             {
                 await animateMarkerDrop(searchLayer.Markers[newKey]);
+                await SetupMarkerEvents(searchLayer.Markers[newKey]);
 
                 if (!string.IsNullOrWhiteSpace(edgeKey))
                 {
                     await animateMarkerDrop(searchLayer.Markers[edgeKey]);
+                    await SetupMarkerEvents(searchLayer.Markers[edgeKey]);
                 }
 
                 // One marker only needs the view fitted to it. Two or more need the circle or
@@ -109,6 +111,11 @@ namespace DraveRa.Insight.Wasm.Shared
 
             AddingSearchPin = false;
         }
+
+        /// <summary>
+        /// Drops the pin onto the map with the marker's drop animation.
+        /// </summary>
+        private static Task animateMarkerDrop(MarkerListable<SearchMarkerContext> marker) => marker.SetAnimation(Animation.Drop);
 
         /// <summary>
         /// With two markers, this draws a circle around the first-pin marker. With more markers, it
@@ -139,7 +146,7 @@ namespace DraveRa.Insight.Wasm.Shared
             if (resultCount == 2 && !isCenterChanged)
             {
                 LatLngLiteral edgeLoc = edge.Value.Context.Position;
-                distance = Spherical.ComputeDistanceBetween((loc.Lat, loc.Lng), (edgeLoc.Lat, edgeLoc.Lng), unit: Spherical.DistanceUnit.KiloMeters);
+                distance = Spherical.ComputeDistanceBetween((loc.Lat, loc.Lng), (edgeLoc.Lat, edgeLoc.Lng), unit: Spherical.DistanceUnit.Meter);
             }
 
             if (resultCount == 2)
@@ -234,7 +241,7 @@ namespace DraveRa.Insight.Wasm.Shared
                                                     ? new(edgeLoc.Lat, edgeLoc.Lng)
                                                     : Spherical.ComputeCentroid(searchLayer.Markers.Select(v => (v.Value.Context.Position.Lat, v.Value.Context.Position.Lng)));
 
-            double dist = Spherical.ComputeDistanceBetween((shapeLat, shapeLng), (location.Lat, location.Lng), unit: Spherical.DistanceUnit.KiloMeters);
+            double dist = Spherical.ComputeDistanceBetween((shapeLat, shapeLng), (location.Lat, location.Lng), unit: Spherical.DistanceUnit.Meter);
 
             // A point past the limit is moved onto the limit at a diagonal heading chosen by its
             // quadrant. For example, a point north-east of the reference gets heading 45, and one

@@ -6,29 +6,13 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
-using DraveRa.AppService.DataTransfers.Insight;
-using DraveRa.AppService.DataTransfers.Insight.Common;
-using DraveRa.AppService.DataTransfers.Insight.Filter;
-using DraveRa.AppService.DataTransfers.Insight.Map;
-using DraveRa.Application.Base.Services.Insight;
-using DraveRa.Common;
-using DraveRa.Common.Converters;
-using DraveRa.Common.Mathematics;
 using DraveRa.Core.Models.Insight;
-using DraveRa.Core.Models.Insight.Common;
-using DraveRa.Core.Models.Insight.Events;
 using DraveRa.Core.Models.Insight.Map;
-using DraveRa.Core.Models.Insight.Searches;
 using DraveRa.Core.Views.Map;
 using DraveRa.Core.Views.Map.Google;
 using DraveRa.Core.Views.Map.Google.Coordinates;
 using DraveRa.Core.Views.Map.Google.Drawing;
 using DraveRa.Core.Views.Map.Google.MarkerClusterer;
-using DraveRa.Core.Views.Map.Google.Overlay;
-using DraveRa.Insight.Wasm.Pages.Search;
-using DraveRa.Insight.Wasm.Services.Insight;
-using DraveRa.Insight.Wasm.Services.Map;
-using DraveRa.Insight.Wasm.Shared.Search;
 using Syncfusion.Blazor.Charts;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Notifications;
@@ -49,12 +33,12 @@ namespace DraveRa.Insight.Wasm.Shared {
                     Clickable = true,
                     Cursor = "pointer",
                     Draggable = false,
-                    Icon = this.MarkupIcon(ShapeType.Entity.ToString(), e.Category),
+                    Icon = MarkupIcon(ShapeType.Entity.ToString(), e.Category),
                     Map = this.map.InteropObject,
                     Optimized = true,
                     Position = new(e.Latitude, e.Longitude),
                     Visible = true,
-                    ZIndex = this.GetShapeZIndex<EntityMarkerContext>()
+                    ZIndex = GetShapeZIndex<EntityMarkerContext>()
                 };
                 // The context stores only the Id and the position. The handlers get this context
                 // rather than the MapPoint, so anything else needed for the info box or tooltip
@@ -78,12 +62,12 @@ namespace DraveRa.Insight.Wasm.Shared {
                     Clickable = true,
                     Cursor = "pointer",
                     Draggable = false,
-                    Icon = this.MarkupIcon(ShapeType.Incident.ToString(), e.Category),
+                    Icon = MarkupIcon(ShapeType.Incident.ToString(), e.Category),
                     Map = this.map.InteropObject,
                     Optimized = true,
                     Position = new(e.Latitude, e.Longitude),
                     Visible = true,
-                    ZIndex = this.GetShapeZIndex<EventMarkerContext>()
+                    ZIndex = GetShapeZIndex<EventMarkerContext>()
                 };
                 return new Tuple<MarkerOptions, EventMarkerContext>(mo, new(e.Id, new(e.Latitude, e.Longitude)));
             }), new Dictionary<string, Action<MouseEvent, string, MarkerListable<EventMarkerContext>>> {
@@ -99,7 +83,7 @@ namespace DraveRa.Insight.Wasm.Shared {
                     AverageCenter = true,
                     ClusterClass = "map-cluster-event",
                     ImageExtension = "svg",
-                    ImagePath = this.MarkupCluster("incident"),
+                    ImagePath = MarkupCluster("incident"),
                     ImageSizes = new[] { 28, 30, 32, 34, 36 },
                     MinimumClusterSize = 3,
                     ZoomOnClick = false
@@ -133,12 +117,12 @@ namespace DraveRa.Insight.Wasm.Shared {
                     Clickable = true,
                     Cursor = "pointer",
                     Draggable = false,
-                    Icon = this.MarkupIcon(ShapeType.Incident.ToString(), e.Category),
+                    Icon = MarkupIcon(ShapeType.Incident.ToString(), e.Category),
                     Map = this.map.InteropObject,
                     Optimized = true,
                     Position = new(e.Latitude, e.Longitude),
                     Visible = true,
-                    ZIndex = this.GetShapeZIndex<EventMarkerContext>()
+                    ZIndex = GetShapeZIndex<EventMarkerContext>()
                 };
                 // IsHistorical is the only marker that lets the shared handlers tell a past
                 // incident apart from a current one, because both layers use EventMarkerContext.

@@ -35,7 +35,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 // The parsed geometry and style are written back onto each area, and the legend
                 // later reads that style from the first area of each group.
                 v.Geometry = Geometry.Deserialize<WktSerializer>(v.AreaWkt);
-                v.Style = GetShapeStyle<AreaPolygonContext>(Measures.BOUNDARY, v.GroupId);
+                v.Style = GetShapeStyle<AreaPolygonContext>((int)Measures.BOUNDARY, v.GroupId);
                 // Only Polygon and MultiPolygon geometries become shapes; other WKT types are
                 // dropped after parsing. ToDictionary throws if two areas share an Id.
                 return v;
@@ -123,8 +123,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 return e;
             }).ToList();
 
-            // Visibility comes from IsFilteredByCategory, which the shown code never sets here;
-            // the Icon calls above must run first if they update it.
+            // Visibility comes from IsFilteredByCategory, which FilterSitePinCategory sets above.
             await siteLayer.SetVisibles(siteLayer.Markers.Select(v => new KeyValuePair<Guid, object>(v.Value.Guid, v.Value.Context.IsFilteredByCategory)).ToDictionary(v => v.Key, v => v.Value));
             await (siteClusterer?.Repaint() ?? Task.CompletedTask);
 
@@ -148,6 +147,34 @@ namespace DraveRa.Insight.Wasm.Shared
                 positions.AddRange(await searchShape.GetPath());
 
             await ViewBounds(positions);
+        }
+
+        private const string siteDefaultPinAsset = "default";
+        private const string siteFilteredPinAsset = "filtered";
+        private const string siteInactivePinAsset = "inactive";
+
+        private static bool HasSearchTags(string tags) => !string.IsNullOrWhiteSpace(tags);
+
+        private static bool HasSiteTier(bool? tier) => tier.HasValue;
+
+        private static bool CategoriesHasSelection(int[] values) => values?.Length > 0;
+
+        /// <summary>
+        /// Whether the site passes the tag, tier and category filters and, while search pins are
+        /// set, lies in the search area; the result is kept as its IsFilteredByCategory. A site's
+        /// tier and categories are its per-site filter rows: Category "Tier" with Value 1 for a
+        /// subtier and 0 for a direct one, and the titles of Metric.Measures, in order.
+        /// </summary>
+        private bool FilterSitePinCategory(SiteMarkerContext site, string tags, bool? tier, params int[][] categories)
+        {
+            var rows = filterSites.Where(v => v.SiteId == site.Id).ToList();
+            var titles = Metric.Measures.Select(v => v.Title).ToList();
+            site.IsFilteredByCategory = ((searchLayer?.Markers.Count ?? 0) == 0 || site.IsFilteredById)
+                && (!HasSearchTags(tags) || ApplyTags(tags.Split(new[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries), filterSites).Contains(site.Id))
+                && (!HasSiteTier(tier) || rows.Any(v => v.Category == "Tier" && v.Value == (tier == true ? 1 : 0)))
+                && categories.Select((selected, i) => !CategoriesHasSelection(selected) || i >= titles.Count ||
+                    rows.Any(v => v.Category == titles[i] && selected.Contains(v.Value))).All(v => v);
+            return site.IsFilteredByCategory;
         }
     }
 }

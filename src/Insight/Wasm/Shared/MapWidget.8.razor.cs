@@ -23,6 +23,8 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Wkx;
+using LatLngLiteral = DraveRa.Core.Views.Map.Google.Coordinates.LatLngLiteral;
+using LatLngBoundsLiteral = DraveRa.Core.Views.Map.Google.Coordinates.LatLngBoundsLiteral;
 
 namespace DraveRa.Insight.Wasm.Shared
 {
@@ -62,7 +64,7 @@ namespace DraveRa.Insight.Wasm.Shared
                             Map = map.InteropObject,
                             Path = PreparePath(e),
                             StrokeColor = e.Style.Color,
-                            StrokeOpacity = e.Style.StrokeOpacity,
+                            StrokeOpacity = e.Style.Opacity,
                             StrokeWeight = e.Style.Width,
                             Visible = isSet,
                             ZIndex = GetShapeZIndex<ProximityLineContext>()
@@ -128,9 +130,9 @@ namespace DraveRa.Insight.Wasm.Shared
             return context.Type switch
             {
                 ShapeType.Entity => MarkupEntity((await DataService.GetStoryByEntity(context.Id)).Map<IEnumerable<Story>>(DataService.Mapper), Resources.Labels.OpenArtcle.Value),
-                ShapeType.Incident => MarkupIncident(await GetIncident(context.Id), Resources.Labels.OpenDisaster.Value),
-                ShapeType.Site => MarkupSite(PageContext.UserProfile, await GetSite(context.Id), Metric.Palette),
-                ShapeType.Forecast => MarkupForecast(await GetForecast(context.Id), Resources.Labels.OpenDisaster.Value),
+                ShapeType.Incident => MarkupIncident(await GetIncidentDetail(context.Id), Resources.Labels.OpenDisaster.Value),
+                ShapeType.Site => MarkupSite(PageContext.UserProfile, await GetSiteDetail(context.Id), Metric.Palette),
+                ShapeType.Forecast => MarkupForecast(await GetForecastDetail(context.Id), Resources.Labels.OpenDisaster.Value),
                 ShapeType.Area => MarkupArea((await DataService.GetAreaSummarById(context.Id, value)).Map<IEnumerable<AreaSummary>>(DataService.Mapper)),
                 _ => string.Empty
             };
@@ -362,14 +364,14 @@ namespace DraveRa.Insight.Wasm.Shared
         {
             if (geometry is Polygon polygon)
             {
-                return PreparePoints(polygon.ExteriorRing.Points);
+                return PolygonPointsToLatLngLiteral(polygon.ExteriorRing.Points);
             }
             else if (geometry is MultiPolygon multi)
             {
                 var paths = new List<LatLngLiteral[]>();
                 foreach (var item in multi.Geometries)
                 {
-                    paths.Add(PreparePoints(item.ExteriorRing.Points));
+                    paths.Add(PolygonPointsToLatLngLiteral(item.ExteriorRing.Points));
                 }
                 return paths.ToArray();
             }

@@ -2,17 +2,8 @@ using Blazored.LocalStorage;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
-using DraveRa.Application.Base.Store;
-using DraveRa.Core.Extensions;
-using DraveRa.Core.Models.Context;
-using DraveRa.Core.Models.Entity;
 using DraveRa.Core.Models.Insight;
 using DraveRa.Core.Models.Insight.Map;
-using DraveRa.Core.Models.Insight.UserPreferences;
-using DraveRa.Core.Resources;
-using DraveRa.Core.Services.Internal;
-using DraveRa.Core.Services.Internal.Insight;
-using DraveRa.Core.Services.Internal.Security;
 using DraveRa.Core.Utility;
 using DraveRa.Core.Views.Map.Google;
 using DraveRa.Core.Views.Map.Google.Controls;
@@ -20,7 +11,6 @@ using DraveRa.Core.Views.Map.Google.Coordinates;
 using DraveRa.Core.Views.Map.Google.Drawing;
 using DraveRa.Core.Views.Map.Google.MarkerSpiderfier;
 using DraveRa.Insight.Wasm.Pages;
-using DraveRa.Razor.Map.Common;
 using System.Globalization;
 using System.Net;
 using System.Text.Encodings.Web;
@@ -81,14 +71,14 @@ namespace DraveRa.Insight.Wasm.Shared
 				// Taking advantage of calling JS methods directly from a C# component (via map.JsRuntime) 
 				await map.JsRuntime.InvokeVoidAsync("WasmUiHelper.prepareMapMessage", mapMessage, message);
 				// Use this pattern if you need non-componentized HTML in the message layer (toast or sticky)
-				await map.InteropObject.ToggleControl(ControlPosition.BOTTOM_CENTER, mapMessage, !string.IsNullOrWhiteSpace(message), isSticky);
+				await map.InteropObject.ToggleControl(ControlPosition.BottomCenter, mapMessage, !string.IsNullOrWhiteSpace(message), isSticky);
 			}
 			else
 			{
 				// Taking advantage of calling JS methods directly from a C# component (via map.JsRuntime) 
 				await map.JsRuntime.InvokeVoidAsync("WasmUiHelper.prepareMapMessage", mapToast, message);
 				// Use this pattern if you need non-componentized HTML in the message layer (toast or sticky)
-				await map.InteropObject.ToggleControl(ControlPosition.TOP_CENTER, mapToast, !string.IsNullOrWhiteSpace(message), isSticky);
+				await map.InteropObject.ToggleControl(ControlPosition.TopCenter, mapToast, !string.IsNullOrWhiteSpace(message), isSticky);
 			}
 		}
 
@@ -160,11 +150,11 @@ namespace DraveRa.Insight.Wasm.Shared
 		private static string MarkupDistance(Guid guid, double distance) =>
 			MarkupContainer(MarkupTabPanel("<tr>" +
 					  $"<td class=\"name\">Radius in Miles</td>" +
-					  $"<td class=\"number\">{Math.Round(Spherical.ConvertDistance(distance, Spherical.DistanceUnit.Meters, Spherical.DistanceUnit.Miles, 3), 1).ToString("N1", CultureInfo.CurrentCulture)}</td>" +
+					  $"<td class=\"number\">{Math.Round(Spherical.ConvertDistance(distance, Spherical.DistanceUnit.Meter, Spherical.DistanceUnit.Mile, 3), 1).ToString("N1", CultureInfo.CurrentCulture)}</td>" +
 					  "</tr>" +
 					  "<tr>" +
 					  $"<td class=\"name\">Radius in Km</td>" +
-					  $"<td class=\"number\">{Math.Round(Spherical.ConvertDistance(distance, Spherical.DistanceUnit.Meters, Spherical.DistanceUnit.Kilometers, 3), 1).ToString("N1", CultureInfo.CurrentCulture)}</td>" +
+					  $"<td class=\"number\">{Math.Round(Spherical.ConvertDistance(distance, Spherical.DistanceUnit.Meter, Spherical.DistanceUnit.Kilometer, 3), 1).ToString("N1", CultureInfo.CurrentCulture)}</td>" +
 					  "</tr>"), guid.ToString());
 
 		private static string MarkupLocation(Guid guid, LatLngLiteral location) =>
@@ -189,7 +179,7 @@ namespace DraveRa.Insight.Wasm.Shared
 					  "<tr>" +
 					  $"<td class=\"name\">Distance</td>" +
 					  $"<td class=\"number\">{Math.Round(distance, 1).ToString("N1", CultureInfo.CurrentCulture)} miles " +
-					  $"({Math.Round(Spherical.ConvertDistance(distance, Spherical.DistanceUnit.Miles, Spherical.DistanceUnit.Kilometers, 3), 1).ToString("N1", CultureInfo.CurrentCulture)} km)</td>" +
+					  $"({Math.Round(Spherical.ConvertDistance(distance, Spherical.DistanceUnit.Mile, Spherical.DistanceUnit.Kilometer, 3), 1).ToString("N1", CultureInfo.CurrentCulture)} km)</td>" +
 					  "</tr>"), guid.ToString());
 
 		private static string MarkupEntity(IEnumerable<Story> stories, string hint)

@@ -45,7 +45,7 @@ public partial class MapWidget : ComponentBase, IDisposable
 	bool? siteTier = null;
 	InfoWindow? infoBox;
 	InfoWindow? infoTip;
-	(MouseEvent MouseEvent, OneOf<PolylineListable<SearchShapeContext>,MarkerListable<SearchMarkerContext>,MarkerListable<EntityMarkerContext>,MarkerListable<EventMarkerContext>,MarkerListable<SiteMarkerContext>,PolylineListable<ProximityLineContext>,PolygonListable<ForecastPolygonContext>,PolygonListable<AreaPolygonContext>> infoTipEvent) infoTipEvent;
+	(MouseEvent e, OneOf<PolylineListable<SearchShapeContext>,MarkerListable<SearchMarkerContext>,MarkerListable<EntityMarkerContext>,MarkerListable<EventMarkerContext>,MarkerListable<SiteMarkerContext>,PolylineListable<ProximityLineContext>,PolygonListable<ForecastPolygonContext>,PolygonListable<AreaPolygonContext>> target) infoTipEvent;
 	PlacesService? placesService;
 	Autocomplete? placesAutocomplete;
 	PolylineListable<SearchShapeContext>? searchShape = null;
@@ -258,8 +258,8 @@ public partial class MapWidget : ComponentBase, IDisposable
 			await OnPinDropped(e);
 		});
 		await map.InteropObject.AddControl(ControlPosition.BottomRight, mapLegend);
-		await map.InteropObject.AddControl(ControlPosition.Top, mapMessage);
-		await map.InteropObject.AddControl(ControlPosition.BottomCenter, mapToast);
+		await map.InteropObject.AddControl(ControlPosition.BottomCenter, mapMessage);
+		await map.InteropObject.AddControl(ControlPosition.TopCenter, mapToast);
 		await map.InteropObject.AddControl(ControlPosition.LeftCenter, mapSize);
 		await map.InteropObject.AddControl(ControlPosition.LeftCenter, mapType);
 		if (IsFullFeatured)
@@ -305,9 +305,10 @@ public partial class MapWidget : ComponentBase, IDisposable
 		// trigger fetches.
 		if (AddingSearchPin || DraggingSearchPin) return;
 		var boundary = await GetViewPolygon(false);
-		// Both lookups use the same view polygon, taken once per idle event.
+		// The lookups use the same view polygon, taken once per idle event.
 		await FindEntityPoints(boundary);
 		await FindEventPoints(boundary);
+		await FindGeopoliticalPoints(boundary);
 	}
 
 	async Task OnViewReset(MouseEventArgs args) => await ResetView();
@@ -326,7 +327,7 @@ public partial class MapWidget : ComponentBase, IDisposable
 	async Task OnViewType(bool isRoadType)
 	{
 		ShowingRoadMap = isRoadType;
-		await map.InteropObject.SetMapTypeId(isRoadType ? MapTypeId.Road : MapTypeId.Terrain);
+		await map.InteropObject.SetMapTypeId(isRoadType ? MapTypeId.Roadmap : MapTypeId.Hybrid);
 	}
 
 	async Task OnMenuToggled(MouseEventArgs args) => await ToggleViewMenu();
@@ -357,13 +358,13 @@ public partial class MapWidget : ComponentBase, IDisposable
 
 	async Task OnSiteReported(MouseEventArgs args)
 	{
-		var report = await PrepareReport(Core.Models.Insight.Report.SitesInGeographicArea, id: "0");
+		var report = await PrepareReport(Core.Models.Insight.Report.SitesInGeographicArea, areaId: "0");
 		await OpenReport(report);
 	}
 
 	async Task OnPartReported(MouseEventArgs args)
 	{
-		var report = await PrepareReport(Core.Models.Insight.Report.ProductsInGeographicArea, id: "0");
+		var report = await PrepareReport(Core.Models.Insight.Report.ProductsInGeographicArea, areaId: "0");
 		await OpenReport(report);
 	}
 
@@ -374,7 +375,7 @@ public partial class MapWidget : ComponentBase, IDisposable
 		var report = DataService.Mapper.Map<IEnumerable<Core.Models.Insight.Report>>(
 			await DataService.GetReport(PageContext!.UserProfile.PrimaryEntities ?? ""))
 			.Where(v => v.Id == Core.Models.Insight.Report.CompanyRiskRatings)
-			.Select(v => { v.Parameters = new [] { new Core.Models.RenderNameValue { Name = Core.Models.RenderParameter.AreaId.Name, Value = "0" }}; return v; })
+			.Select(v => { v.Parameters = new [] { new Core.Models.Insight.RenderNameValue { Name = Core.Models.Insight.RenderParameter.AreaId.Name, Value = "0" }}; return v; })
 			.FirstOrDefault();
 		await OpenReport(report);
 	}

@@ -42,6 +42,8 @@ public class MapLine : BaseAttributeModel
     public double Distance { get; set; }
 
     public bool IsSubcontractor { get; set; }
+
+    public ShapeStyle Style { get; set; } = new();
 }
 
 /// <summary>
@@ -54,6 +56,11 @@ public class MapArea
     public string AreaWkt { get; set; } = String.Empty;
 
     public long GroupId { get; set; }
+
+    /// <summary>The parsed AreaWkt, set when the area is drawn.</summary>
+    public Wkx.Geometry? Geometry { get; set; }
+
+    public ShapeStyle Style { get; set; } = new();
 }
 
 public class AreaGroup
@@ -82,4 +89,49 @@ public class AreaSummary
     public decimal? Value2 { get; set; }
 
     public string Value2Title { get; set; } = String.Empty;
+}
+
+/// <summary>
+/// How a shape is drawn: its colour, line width, fill opacity and line opacity.
+/// </summary>
+public class ShapeStyle
+{
+    public string Color { get; set; } = String.Empty;
+
+    public int Width { get; set; }
+
+    public float Opacity { get; set; }
+
+    public float StrokeOpacity { get; set; }
+
+    public string FillColorRGBA => Rgba(Opacity);
+
+    public string StrokeColorRGBA => Rgba(StrokeOpacity);
+
+    /// <summary>"#RRGGBB" with the opacity as a CSS colour, e.g. "rgba(28,101,246,0.1)".</summary>
+    private string Rgba(float opacity)
+    {
+        var rgb = Convert.FromHexString(Color.TrimStart('#'));
+        if (rgb.Length < 3) return Color;
+        return FormattableString.Invariant($"rgba({rgb[0]},{rgb[1]},{rgb[2]},{opacity})");
+    }
+}
+
+/// <summary>
+/// The map's legend: a title over one coloured cell per area group.
+/// </summary>
+public class MapLegend
+{
+    public string Title { get; set; } = String.Empty;
+
+    public IEnumerable<MapLegendCell> Cells { get; set; } = Enumerable.Empty<MapLegendCell>();
+}
+
+public class MapLegendCell
+{
+    public string Label { get; set; } = String.Empty;
+
+    public string BackgroundColor { get; set; } = String.Empty;
+
+    public string BorderColor { get; set; } = String.Empty;
 }

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Serialization;
 using System.Threading.Tasks;
-using Resources = DraveRa.Insight.Wasm.i18n.Resources;
+using Resources = DraveRa.Insight.Wasm.Resources;
 
 namespace DraveRa.Insight.Wasm.Shared.Adaptors
 {

@@ -27,5 +27,50 @@ window.WasmUiHelper = {
         link.click();
         link.remove();
         URL.revokeObjectURL(link.href);
+    },
+    // Pin mode of the map: after a press on its pushpin icon, the next release on the map (off its
+    // controls) hands the pixel offset in the map's div to the component's method.
+    prepareMapPushpin: function (mapGuid, mapDivId, objRef, method) {
+        var div = document.getElementById(mapDivId), armed = false;
+        div.addEventListener("mousedown", function (e) { if (e.target.closest(".pushpin-icon")) armed = true; }, true);
+        div.addEventListener("mouseup", function (e) {
+            if (!armed || e.target.closest(".map-control")) return;
+            armed = false;
+            var box = div.getBoundingClientRect();
+            objRef.invokeMethodAsync(method, e.clientX - box.left, e.clientY - box.top);
+        }, true);
+    },
+    // Makes the open tips (elements of the class) call the component's method when clicked.
+    prepareMapInfoTip: function (infoTipGuid, className, objRef, method) {
+        document.querySelectorAll("." + className).forEach(function (tip) {
+            tip.onclick = function () { objRef.invokeMethodAsync(method); };
+        });
+    },
+    prepareMapLegend: function (element, legend) {
+        element.textContent = "";
+        var title = element.appendChild(document.createElement("div"));
+        title.className = "legend-title";
+        title.textContent = legend.title;
+        legend.cells.forEach(function (cell) {
+            var row = element.appendChild(document.createElement("div")), swatch = document.createElement("span");
+            row.className = "legend-cell";
+            swatch.style.background = cell.backgroundColor;
+            swatch.style.border = "1px solid " + cell.borderColor;
+            row.appendChild(swatch);
+            row.appendChild(document.createTextNode(cell.label));
+        });
+    },
+    prepareMapMessage: function (element, html) {
+        element.innerHTML = html || "";
+    },
+    // Tabs: the link's tab and the panel its href names become active, the other tabs of its list
+    // and their panels inactive.
+    clickTab: function (link) {
+        link.closest("ul").querySelectorAll("a[href^='#']").forEach(function (other) {
+            var panel = document.getElementById(other.getAttribute("href").substring(1));
+            other.closest(".tab-item").classList.toggle("active", other === link);
+            if (panel) panel.classList.toggle("active", other === link);
+        });
+        return false;
     }
 };
