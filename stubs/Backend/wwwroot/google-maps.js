@@ -224,7 +224,7 @@
             div.addEventListener("mousedown", function (e) {
                 if (e.button !== 0 || e.target.closest(".gm-control, .gm-float")) return;
                 var target = e.target.closest("[data-overlay]"), shape = target && target.__overlay;
-                var start = { x: e.clientX, y: e.clientY }, center = projection.fromLatLngToPoint(self.opts.center), moved = false, last = 0;
+                var start = { x: e.clientX, y: e.clientY }, center = projection.fromLatLngToPoint(self.opts.center), moved = false;
                 var origin = shape && shape.opts.draggable ? self.toPixel(shape.getPosition()) : null;
                 function move(m) {
                     var dx = m.clientX - start.x, dy = m.clientY - start.y;
@@ -232,7 +232,7 @@
                     moved = true;
                     if (origin) {
                         shape.setPosition(self.fromPixel(origin.x + dx, origin.y + dy));
-                        if (Date.now() - last > 100) { last = Date.now(); event.trigger(shape, "drag", { latLng: shape.getPosition() }); }
+                        event.trigger(shape, "drag", { latLng: shape.getPosition() });
                     } else {
                         var k = self.scale();
                         self.setCenter(projection.fromPointToLatLng(new Point(center.x - dx / k, center.y - dy / k)));
@@ -340,7 +340,7 @@
     // A box of HTML at its position, or above the marker it was opened on.
     function InfoWindow(options) {
         this.opts = {};
-        this.el = html("div", "position:absolute;transform:translate(-50%,-100%);background:#fff;border-radius:6px;box-shadow:0 2px 8px rgba(0,0,0,.35);padding:8px;z-index:10");
+        this.el = html("div", "position:absolute;width:max-content;transform:translate(-50%,-100%);background:#fff;border-radius:6px;box-shadow:0 2px 8px rgba(0,0,0,.35);padding:8px;z-index:10");
         this.setOptions(options);
     }
     overlay(InfoWindow, "floats");

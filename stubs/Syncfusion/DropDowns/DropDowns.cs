@@ -297,6 +297,8 @@ public class SfMultiSelect<TValue, TItem> : ComponentBase, IFieldOwner, IDataOwn
         builder.OpenElement(3, "div");
         builder.AddAttribute(4, "class", "e-multi-select-wrapper");
         builder.AddAttribute(5, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleAsync));
+        // Inside a label, the click would also tick the label's first box once the list shows.
+        builder.AddEventPreventDefaultAttribute(20, "onclick", true);
         builder.OpenElement(6, "span");
         builder.AddAttribute(7, "class", names.Count > 0 ? "e-delim-values" : "e-searcher");
         builder.AddContent(8, names.Count > 0 ? string.Join(", ", names) : selected.Count > 0 ? $"{selected.Count} selected" : Placeholder);

@@ -22,7 +22,7 @@ public class SfToolbar : ComponentBase
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", $"e-toolbar {CssClass}".Trim());
         builder.AddAttribute(2, "role", "toolbar");
-        builder.AddAttribute(3, "style", $"display:flex;align-items:center;gap:4px;overflow-x:auto;overflow-y:hidden;{(Height is null ? "" : $"height:{Height};")}");
+        builder.AddAttribute(3, "style", $"display:flex;align-items:center;gap:4px;{(Height is null ? "" : $"height:{Height};")}");
         builder.AddContent(4, ChildContent);
         // Spacers between the left (order 0), centre (2) and right (4) items.
         builder.AddMarkupContent(5, "<div class=\"e-toolbar-spacer\" style=\"order:1;flex:1\"></div><div class=\"e-toolbar-spacer\" style=\"order:3;flex:1\"></div>");

@@ -41,6 +41,14 @@ public class Disaster : BaseAttributeModel
     public bool IsValid => Identifiers.IsValid(Id);
 
     public bool IsDefined => !String.IsNullOrWhiteSpace(Link);
+
+    /// <summary>
+    /// Disasters are the same when their ids are, so one listed as an incident and as a forecast
+    /// shows once.
+    /// </summary>
+    public override bool Equals(object? obj) => obj is Disaster other && Id == other.Id;
+
+    public override int GetHashCode() => Id.GetHashCode();
 }
 
 public class Incident : Disaster
