@@ -49,7 +49,6 @@
         this.west = Math.min(this.west, p.lng()); this.east = Math.max(this.east, p.lng());
         return this;
     };
-    LatLngBounds.prototype.getCenter = function () { return new LatLng((this.south + this.north) / 2, (this.west + this.east) / 2); };
     LatLngBounds.prototype.toJSON = function () { return { north: this.north, south: this.south, east: this.east, west: this.west }; };
     function bounds(v) { return v instanceof LatLngBounds ? v : new LatLngBounds({ lat: v.south, lng: v.west }, { lat: v.north, lng: v.east }); }
 
@@ -93,7 +92,6 @@
             if (map) { map.overlays.push(this); map[this.layer].appendChild(this.el); }
         },
         setMap: function (map) { this.setOptions({ map: map }); },
-        getMap: function () { return this.map; },
         setVisible: function (visible) { this.setOptions({ visible: visible }); },
         getVisible: function () { return this.opts.visible !== false; },
         // Mouse events of the element become the object's events, with the position under the mouse.
@@ -141,7 +139,6 @@
         getDiv: function () { return this.div; },
         getProjection: function () { return projection; },
         getZoom: function () { return this.opts.zoom; },
-        getCenter: function () { return latLng(this.opts.center); },
         setZoom: function (zoom) { this.setView(this.opts.center, zoom); },
         setCenter: function (center) { this.setView(center, this.opts.zoom); },
         setMapTypeId: function (id) { this.opts.mapTypeId = id; this.draw(); },
@@ -263,7 +260,7 @@
     };
 
     var MapTypeId = { ROADMAP: "roadmap", HYBRID: "hybrid" };
-    var Animation = { BOUNCE: 1, DROP: 2 };
+    var Animation = { DROP: 2 };
     var pin = "data:image/svg+xml," + encodeURIComponent("<svg xmlns='http://www.w3.org/2000/svg' width='20' height='30'><path d='M10 29C4 19 1 15 1 10a9 9 0 0 1 18 0c0 5-3 9-9 19z' fill='#e74c3c'/></svg>");
 
     function Marker(options) {
@@ -278,7 +275,6 @@
     Object.assign(Marker.prototype, {
         getPosition: function () { return this.opts.position ? latLng(this.opts.position) : null; },
         setPosition: function (position) { this.setOptions({ position: position }); },
-        setIcon: function (icon) { this.setOptions({ icon: icon }); },
         setAnimation: function (animation) {
             if (animation === Animation.DROP && this.el.animate)
                 this.el.animate([{ transform: "translate(-50%,-400%)" }, { transform: "translate(-50%,-100%)" }], { duration: 400, easing: "ease-in" });
@@ -354,7 +350,6 @@
         },
         close: function () { this.attach(null); },
         setContent: function (content) { this.setOptions({ content: content }); },
-        setPosition: function (position) { this.setOptions({ position: position }); },
         getPosition: function () { return this.anchor ? this.anchor.getPosition() : this.opts.position ? latLng(this.opts.position) : null; },
         draw: function () {
             var position = this.getPosition();
@@ -406,7 +401,7 @@
                 members.forEach(function (m) { m.clustered = true; box.extend(m.getPosition()); });
                 var first = members[0].getPosition(), center = o.averageCenter ? new LatLng(members.reduce(function (a, m) { return a + m.getPosition().lat(); }, 0) / members.length,
                     members.reduce(function (a, m) { return a + m.getPosition().lng(); }, 0) / members.length) : first;
-                var cluster = { getCenter: function () { return center; }, getBounds: function () { return box; }, getSize: function () { return members.length; }, getMarkers: function () { return members; } };
+                var cluster = { getCenter: function () { return center; }, getBounds: function () { return box; }, getSize: function () { return members.length; } };
                 var s = self.styles[Math.min(self.styles.length - 1, String(members.length).length - 1)];
                 var icon = html("div", "position:absolute;transform:translate(-50%,-50%);cursor:pointer;display:flex;align-items:center;justify-content:center;background:url('" + s.url +
                     "') center/contain no-repeat;width:" + s.width + "px;height:" + s.height + "px;color:" + (s.textColor || "#000") + ";font-size:" + (s.textSize || 11) + "px;font-weight:bold;z-index:16000", self.el);

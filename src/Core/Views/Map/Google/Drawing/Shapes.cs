@@ -49,7 +49,7 @@ public class PolygonOptions : PolylineOptions
     public object? PathsValue => Paths.Value;
 }
 
-public enum Animation { Bounce, Drop }
+public enum Animation { Drop }
 
 /// <summary>The script's marker.</summary>
 public class Marker : JsObjectRef
