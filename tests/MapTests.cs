@@ -148,14 +148,17 @@ public class MapTests : MapHost
     }
 
     [Fact]
-    public async Task The_historical_toggle_loads_the_heat_areas_with_their_legend()
+    public async Task The_historical_and_geopolitical_toggles_load_their_areas_with_a_legend()
     {
         OpenMap();
 
         await Change("#view-tabs-1 fieldset > div:nth-of-type(3) input", true);
-
         await Eventually(() => Assert.Contains(Calls("WasmUiHelper.prepareMapLegend"), i => i.Arguments[1] is Core.Models.Insight.Map.MapLegend { Title: "Historical Disasters" }));
         Assert.Contains(Created("Polygon"), o => o.GetProperty("fillColor").GetString() == "#1C65F6");
+
+        await Change("#view-tabs-1 fieldset > div:nth-of-type(4) input", true);
+        await Eventually(() => Assert.Contains(Calls("WasmUiHelper.prepareMapLegend"), i => i.Arguments[1] is Core.Models.Insight.Map.MapLegend { Title: "Geopolitical Footprint" }));
+        Assert.Contains(Created("Polygon"), o => o.GetProperty("fillColor").GetString() == "#00FFFF");
     }
 
     [Fact]

@@ -308,7 +308,12 @@ public partial class MapWidget : ComponentBase, IDisposable
 		// The lookups use the same view polygon, taken once per idle event.
 		await FindEntityPoints(boundary);
 		await FindEventPoints(boundary);
-		await FindGeopoliticalPoints(boundary);
+		// The footprint is looked up only while shown: hiding it would also hide the legend of the
+		// historical areas, which exclude it.
+		if (ViewGeopoliticalFootprint)
+		{
+			await FindGeopoliticalPoints(boundary);
+		}
 	}
 
 	async Task OnViewReset(MouseEventArgs args) => await ResetView();
