@@ -28,11 +28,11 @@ public class AccountsTests : AppHost
     public void Internal_contacts_are_paged_and_searched_by_name()
     {
         var app = OpenAccounts();
-        Assert.Contains("(53)", app.Find(".e-pagecountmsg").TextContent);
+        Assert.Contains("(55)", app.Find(".e-pagecountmsg").TextContent);
         Assert.Equal(3, app.FindAll("tr.e-row.inactive").Count);
 
         Act(app, () => app.Find(".e-pager .e-next").Click());
-        app.WaitForAssertion(() => Assert.Equal(3, app.FindAll("tr.e-row").Count));
+        app.WaitForAssertion(() => Assert.Equal(5, app.FindAll("tr.e-row").Count));
 
         Act(app, () => app.Find("input[placeholder='Enter name, job title or email']").Change("diaz"));
         app.WaitForAssertion(() => Assert.Equal(16, app.FindAll("tr.e-row").Count));

@@ -109,6 +109,10 @@ public static class Tables
             {
                 ["Id"] = g.Key, ["Category"] = Text(g.First(), "Category"), ["Name"] = Text(g.First(), "Name"), ["Value"] = g.First()["Value"]?.DeepClone()
             })),
+        // Without a company, a measure's portfolio values (rows with no CompanyId) stand for it; a measure
+        // kept only per company lists every company.
+        ["MeasureValue"] = new(Shape: (c, rows) => c.Value("CompanyId") is not null || rows.All(r => !string.IsNullOrEmpty(Text(r, "CompanyId")))
+            ? rows : rows.Where(r => string.IsNullOrEmpty(Text(r, "CompanyId")))),
         ["Report"] = new(Where: (c, clause) => !clause.Field.Equals("Category", StringComparison.OrdinalIgnoreCase) ? null :
             r => Text(clause.Value)!.Split(',').Any(v => Eq(r["Category"], v.Trim())) ? r : null),
         ["Incident"] = new(Source: c => Incidents(c, false)),
