@@ -51,8 +51,6 @@ public abstract class AppHost : BunitContext, IAsyncLifetime
         backend = Backend.Server.Build([], b => b.WebHost.UseTestServer());
         await backend.StartAsync();
 
-        // The pages load through the backend in process, which takes longer than a second when the tests run in parallel.
-        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         JSInterop.Mode = JSRuntimeMode.Loose;
         // Pages read their rows after the first render; a busy machine needs more than the default second.
         DefaultWaitTimeout = TimeSpan.FromSeconds(10);

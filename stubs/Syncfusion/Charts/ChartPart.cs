@@ -49,6 +49,50 @@ public abstract class ChartPart : ComponentBase, IDisposable
     }
 }
 
+/// <summary>A font tag: its colour, family and size.</summary>
+public abstract class ChartFont : ChartPart
+{
+    [Parameter] public string? Color { get; set; }
+    [Parameter] public string? FontFamily { get; set; }
+    [Parameter] public string? Size { get; set; }
+}
+
+public abstract class ChartWeightedFont : ChartFont
+{
+    [Parameter] public string? FontWeight { get; set; }
+}
+
+public abstract class ChartTitleFont : ChartWeightedFont
+{
+    [Parameter] public Alignment TextAlignment { get; set; }
+}
+
+public abstract class ChartBorder : ChartPart
+{
+    [Parameter] public string? Color { get; set; }
+    [Parameter] public double Width { get; set; }
+}
+
+public abstract class ChartLegend : ChartPart
+{
+    [Parameter] public Alignment Alignment { get; set; }
+    [Parameter] public double Padding { get; set; }
+    [Parameter] public LegendPosition Position { get; set; }
+    [Parameter] public bool ToggleVisibility { get; set; }
+    [Parameter] public bool Visible { get; set; }
+}
+
+public abstract class ChartTooltip : ChartPart
+{
+    [Parameter] public double Duration { get; set; }
+    [Parameter] public bool Enable { get; set; }
+    [Parameter] public bool EnableMarker { get; set; }
+    [Parameter] public string? Fill { get; set; }
+    [Parameter] public string? Format { get; set; }
+    [Parameter] public string? Header { get; set; }
+    [Parameter] public double Opacity { get; set; }
+}
+
 /// <summary>The drawing of a chart: a component of its own, so a redraw does not render the tags again.</summary>
 internal sealed class ChartCanvas : ComponentBase
 {

@@ -140,59 +140,19 @@ public class AccumulationChartConnector : ChartPart
     [Parameter] public double Width { get; set; }
 }
 
-public class AccumulationChartDataLabelFont : ChartPart
+public class AccumulationChartDataLabelFont : ChartFont
 {
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? Size { get; set; }
     [Parameter] public TextOverflow TextOverflow { get; set; }
 }
 
-public class AccumulationChartTitleStyle : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? FontWeight { get; set; }
-    [Parameter] public string? Size { get; set; }
-    [Parameter] public Alignment TextAlignment { get; set; }
-}
+public class AccumulationChartTitleStyle : ChartTitleFont { }
 
-public class AccumulationChartLegendSettings : ChartPart
-{
-    [Parameter] public Alignment Alignment { get; set; }
-    [Parameter] public double Padding { get; set; }
-    [Parameter] public LegendPosition Position { get; set; }
-    [Parameter] public bool ToggleVisibility { get; set; }
-    [Parameter] public bool Visible { get; set; }
-}
+public class AccumulationChartLegendSettings : ChartLegend { }
 
-public class AccumulationChartLegendFont : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? Size { get; set; }
-}
+public class AccumulationChartLegendFont : ChartFont { }
 
-public class AccumulationChartTooltipSettings : ChartPart
-{
-    [Parameter] public double Duration { get; set; }
-    [Parameter] public bool Enable { get; set; }
-    [Parameter] public bool EnableMarker { get; set; }
-    [Parameter] public string? Fill { get; set; }
-    [Parameter] public string? Format { get; set; }
-    [Parameter] public string? Header { get; set; }
-    [Parameter] public double Opacity { get; set; }
-}
+public class AccumulationChartTooltipSettings : ChartTooltip { }
 
-public class AccumulationChartTooltipBorder : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public double Width { get; set; }
-}
+public class AccumulationChartTooltipBorder : ChartBorder { }
 
-public class AccumulationChartTooltipTextStyle : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? Size { get; set; }
-}
+public class AccumulationChartTooltipTextStyle : ChartFont { }

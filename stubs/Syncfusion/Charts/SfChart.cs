@@ -178,13 +178,7 @@ public class ChartDataLabel : ChartPart
     [Parameter] public bool Visible { get; set; }
 }
 
-public class ChartDataLabelFont : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? FontWeight { get; set; }
-    [Parameter] public string? Size { get; set; }
-}
+public class ChartDataLabelFont : ChartWeightedFont { }
 
 public class ChartCornerRadius : ChartPart
 {
@@ -199,30 +193,11 @@ public class ChartAreaBorder : ChartPart
     [Parameter] public double Width { get; set; }
 }
 
-public class ChartTitleStyle : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? FontWeight { get; set; }
-    [Parameter] public string? Size { get; set; }
-    [Parameter] public Alignment TextAlignment { get; set; }
-}
+public class ChartTitleStyle : ChartTitleFont { }
 
-public class ChartLegendSettings : ChartPart
-{
-    [Parameter] public Alignment Alignment { get; set; }
-    [Parameter] public double Padding { get; set; }
-    [Parameter] public LegendPosition Position { get; set; }
-    [Parameter] public bool ToggleVisibility { get; set; }
-    [Parameter] public bool Visible { get; set; }
-}
+public class ChartLegendSettings : ChartLegend { }
 
-public class ChartLegendTextStyle : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? Size { get; set; }
-}
+public class ChartLegendTextStyle : ChartFont { }
 
 public class ChartPrimaryXAxis : ChartPart
 {
@@ -245,13 +220,7 @@ public class ChartAxis : ChartPart
     [Parameter] public bool OpposedPosition { get; set; }
 }
 
-public class ChartAxisLabelStyle : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? FontWeight { get; set; }
-    [Parameter] public string? Size { get; set; }
-}
+public class ChartAxisLabelStyle : ChartWeightedFont { }
 
 public class ChartAxisLineStyle : ChartPart
 {
@@ -268,26 +237,8 @@ public class ChartAxisMajorTickLines : ChartPart
     [Parameter] public double Width { get; set; }
 }
 
-public class ChartTooltipSettings : ChartPart
-{
-    [Parameter] public double Duration { get; set; }
-    [Parameter] public bool Enable { get; set; }
-    [Parameter] public bool EnableMarker { get; set; }
-    [Parameter] public string? Fill { get; set; }
-    [Parameter] public string? Format { get; set; }
-    [Parameter] public string? Header { get; set; }
-    [Parameter] public double Opacity { get; set; }
-}
+public class ChartTooltipSettings : ChartTooltip { }
 
-public class ChartTooltipBorder : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public double Width { get; set; }
-}
+public class ChartTooltipBorder : ChartBorder { }
 
-public class ChartTooltipTextStyle : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? Size { get; set; }
-}
+public class ChartTooltipTextStyle : ChartFont { }

@@ -92,12 +92,7 @@ public class SparklineDataLabelBorder : ChartPart
     [Parameter] public double Width { get; set; }
 }
 
-public class SparklineFont : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? Size { get; set; }
-}
+public class SparklineFont : ChartFont { }
 
 public class SparklineTooltipSettings<TValue> : ChartPart
 {
@@ -106,15 +101,6 @@ public class SparklineTooltipSettings<TValue> : ChartPart
     [Parameter] public bool Visible { get; set; }
 }
 
-public class SparklineTooltipBorder : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public double Width { get; set; }
-}
+public class SparklineTooltipBorder : ChartBorder { }
 
-public class SparklineTooltipTextStyle : ChartPart
-{
-    [Parameter] public string? Color { get; set; }
-    [Parameter] public string? FontFamily { get; set; }
-    [Parameter] public string? Size { get; set; }
-}
+public class SparklineTooltipTextStyle : ChartFont { }

@@ -9,7 +9,7 @@ namespace DraveRa.Core.Views.Map.Google;
 
 /// <summary>
 /// The map's div. After the first render it loads the map script from the address in the setting
-/// "GoogleMapScript" (with LicenseConfiguration:GoogleMapKey), creates the map in the div and
+/// LicenseConfiguration:GoogleMapScript (with its GoogleMapKey), creates the map in the div and
 /// raises OnAfterInit with true.
 /// </summary>
 public class GoogleMap : ComponentBase
@@ -45,7 +45,7 @@ public class GoogleMap : ComponentBase
     {
         if (!firstRender) return;
         await JsRuntime.InvokeVoidAsync("MapsObjectManager.load",
-            $"{Configuration["GoogleMapScript"]}?key={Uri.EscapeDataString(Configuration["LicenseConfiguration:GoogleMapKey"] ?? string.Empty)}&libraries=places");
+            $"{Configuration["LicenseConfiguration:GoogleMapScript"]}?key={Uri.EscapeDataString(Configuration["LicenseConfiguration:GoogleMapKey"] ?? string.Empty)}&libraries=places");
         InteropObject = await Map.CreateAsync(JsRuntime, element, Options);
         await OnAfterInit.InvokeAsync(true);
     }
