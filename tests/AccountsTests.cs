@@ -72,8 +72,10 @@ public class AccountsTests : AppHost
         app.WaitForAssertion(() => Assert.Empty(app.FindAll("tr.e-inline-edit")));
         Assert.DoesNotContain("Lead Buyer", Row(app, "Terry").TextContent);
 
+        Assert.True(Row(app, "Terry").QuerySelector("input[type=checkbox]")!.HasAttribute("disabled"));
         Act(app, () => Row(app, "Terry").QuerySelector("button[title=Edit]")!.Click());
         Assert.True(app.WaitForElement("tr.e-inline-edit input#EmailAddress").HasAttribute("disabled"));
+        Assert.False(app.Find("tr.e-inline-edit input[type=checkbox]").HasAttribute("disabled"));
         Act(app, () => app.Find("tr.e-inline-edit input[name=JobTitle]").Change("Lead Buyer"));
         Act(app, () => app.Find("button[title='Save changes']").Click());
 

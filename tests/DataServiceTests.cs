@@ -36,6 +36,19 @@ public class DataServiceTests
     }
 
     [Fact]
+    public async Task Each_sign_up_call_sends_its_own_token_alone()
+    {
+        var tokens = new List<string[]>();
+        answer = r => { tokens.Add(r.Headers.GetValues("api-token").ToArray()); return Json("\"\""); };
+        var service = new TokenService(new HttpClient(new Recorder(this)) { BaseAddress = new Uri("https://data.test/") });
+
+        await service.CreateContact("t-1", "Ann", "Lee", "d-1");
+        await service.PostponeContact("t-2", "Ann", "Lee", "Acme", "Bob", "d-2");
+
+        Assert.Equal(new[] { new[] { "t-1" }, new[] { "t-2" } }, tokens);
+    }
+
+    [Fact]
     public async Task A_search_is_quoted_into_substringof_and_paged_with_skip_and_top()
     {
         await Service().GetContact(true, "O'Neil", 10, 20);

@@ -16,12 +16,15 @@ public abstract class MapHost : AppHost
 
     protected IRenderedComponent<Wasm.App> App { get; private set; }
 
+    /// <summary>The view the script answers with.</summary>
+    protected LatLngBoundsLiteral Bounds { get; set; } = EastAsia;
+
     /// <summary>Opens the page with the map at the zoom over East Asia, once the pins, the list and the trends are in.</summary>
     protected IRenderedComponent<Wasm.App> OpenMap(string uri = "respond", int zoom = 2)
     {
         // The script's answers: the view, and the paths and positions last given to its objects.
         JSInterop.AddInvocationHandler(new Answer<int>("getZoom", _ => zoom));
-        JSInterop.AddInvocationHandler(new Answer<LatLngBoundsLiteral>("getBounds", _ => EastAsia));
+        JSInterop.AddInvocationHandler(new Answer<LatLngBoundsLiteral>("getBounds", _ => Bounds));
         JSInterop.AddInvocationHandler(new Answer<LatLngLiteral[]>("getPath", i => Last<LatLngLiteral[]>(i, "setPath", "path")));
         JSInterop.AddInvocationHandler(new Answer<LatLngLiteral>("getPosition", i => Last<LatLngLiteral>(i, "setOptions", "position")));
         App = Open(uri, Full);
@@ -145,6 +148,25 @@ public class MapTests : MapHost
             Assert.Equal(["icons/incident-eq.svg", "icons/incident-tc.svg"], Created("Marker").Select(Icon).Where(v => !v.StartsWith("icons/site-")).Order());
             Assert.Equal(2, Created("Polygon").Count(o => o.GetProperty("fillColor").GetString() == "#965BD6"));
         });
+    }
+
+    [Fact]
+    public async Task Areas_no_longer_in_the_view_leave_the_map_with_their_legend()
+    {
+        var removed = new List<Guid>();
+        JSInterop.SetupVoid("MapsObjectManager.remove", i => { removed.AddRange((IEnumerable<Guid>)i.Arguments[0]); return true; }).SetVoidResult();
+        OpenMap();
+        await Fire("idle");
+        await Change("#view-tabs-1 fieldset > div:nth-of-type(3) input", true);
+        await Eventually(() => Assert.Contains(Calls("WasmUiHelper.prepareMapLegend"), i => i.Arguments[1] is Core.Models.Insight.Map.MapLegend { Title: "Historical Disasters" }));
+        var areas = Made("Polygon").Where(v => v.Options.GetProperty("fillColor").GetString() is "#965BD6" or "#1C65F6").Select(v => v.Guid).ToList();
+
+        Bounds = new() { North = -40, South = -60, East = -10, West = -40 };
+        await Fire("idle");
+
+        await Eventually(() => Assert.Subset(removed.ToHashSet(), areas.ToHashSet()));
+        Assert.Equal(4, areas.Count);
+        Assert.Equal(JsonValueKind.False, ((JsonElement)Calls("MapsObjectManager.toggleControl").Last(i => Arg(i, 1).Contains("BOTTOM_RIGHT")).Arguments[3]).ValueKind);
     }
 
     [Fact]

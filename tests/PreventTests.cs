@@ -74,6 +74,18 @@ public class PreventTests : AppHost
     }
 
     [Fact]
+    public async Task A_company_whose_outage_hint_is_a_unit_alone_still_opens()
+    {
+        const string Delta = "30000000-0000-4000-8000-000000000014";
+        (await Data(Full).PostAsJsonAsync("tables/MeasureValue", new { MeasureId = 114, Group1Name = "Depot", Value1 = 4, ValueHint = "hours", CompanyId = Delta })).EnsureSuccessStatusCode();
+
+        var app = Open($"prevent/{Delta}", Full);
+
+        app.WaitForAssertion(() => Assert.Contains(app.FindAll("svg title"), v => v.TextContent == "hours: 4"));
+        Assert.Equal(6, app.FindAll(".e-panel").Count);
+    }
+
+    [Fact]
     public void A_company_that_does_not_share_gets_no_values_and_no_reports()
     {
         var app = Open($"prevent/{Cobalt}", Full);

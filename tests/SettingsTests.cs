@@ -57,12 +57,28 @@ public class SettingsTests : AppHost
     }
 
     [Fact]
+    public async Task Unticking_an_alert_stores_its_shown_hour_with_the_local_zone()
+    {
+        var app = Open("settings", Full);
+        app.WaitForElement("select.e-timepicker");
+
+        Act(app, () => app.FindAll(".e-list-wrapper").Single(v => v.TextContent.Contains("Daily digest")).QuerySelector("input")!.Change(false));
+
+        var local = TimeZoneInfo.ConvertTime(DateTime.SpecifyKind(DateTime.Today.AddHours(8), DateTimeKind.Unspecified), TimeZoneInfo.FindSystemTimeZoneById("America/New_York"), TimeZoneInfo.Local);
+        await app.WaitForAssertionAsync(async () => Assert.False((await Filters(FullContact, 2)).Single(f => f.Name == "Daily digest").IsSelected));
+        var digest = (await Filters(FullContact, 2)).Single(f => f.Name == "Daily digest");
+        Assert.Equal((local.Hour, TimeZoneConverter.TZConvert.IanaToWindows(TimeZoneInfo.Local.Id)), (digest.Value, digest.Text));
+    }
+
+    [Fact]
     public void The_profile_toolbar_resets_the_password_and_logs_out()
     {
         var app = Open("settings", Full);
         app.WaitForElement("tr.e-row");
         Act(app, () => app.Find("button[title='Change password']").Click());
         app.WaitForAssertion(() => Assert.StartsWith("https://localhost/tenant/oauth2/v2.0/authorize?client_id=insight-client&p=b2c_1_reset&", Navigation.Uri));
+        var stored = JSInterop.Invocations["sessionStorage.setItem"].Single().Arguments;
+        Assert.Equal(("reset-callback", Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(new Uri(Navigation.Uri).Query)["state"].ToString()), (stored[0], stored[1]));
 
         Act(app, () => app.Find("button[title='Log out']").Click());
         app.WaitForAssertion(() => Assert.EndsWith("/authentication/logout", Navigation.Uri));

@@ -47,6 +47,14 @@ public class SignInTests : AppHost
     }
 
     [Fact]
+    public void The_landing_keeps_a_query_key_given_twice()
+    {
+        var app = Open("?x=1&x=2", Full);
+
+        app.WaitForAssertion(() => Assert.Equal("http://localhost/prevent?x=1&x=2", Navigation.Uri));
+    }
+
+    [Fact]
     public void The_quick_start_continues_to_prevent()
     {
         var app = Open("", QuickStart);
@@ -77,9 +85,10 @@ public class SignInTests : AppHost
     }
 
     [Fact]
-    public void The_reset_callback_goes_home()
+    public void The_reset_callback_with_the_state_this_browser_sent_goes_home()
     {
-        Open("authentication/reset-callback?state=12345", Full);
+        JSInterop.Setup<string>("sessionStorage.getItem", "reset-callback").SetResult("5f0c2e");
+        Open("authentication/reset-callback?state=5f0c2e", Full);
 
         Assert.Contains(Services.GetRequiredService<BunitNavigationManager>().History, v => v.Uri == "/");
     }
@@ -87,7 +96,7 @@ public class SignInTests : AppHost
     [Fact]
     public void A_reset_callback_with_another_state_shows_the_error()
     {
-        var failed = Open("authentication/reset-callback?state=other&error_description=no");
+        var failed = Open("authentication/reset-callback?state=12345&error_description=no");
 
         Assert.Contains("There was an error trying to log you in.", failed.Markup);
         Assert.Equal("no", failed.Find("p span:not([id])").TextContent);

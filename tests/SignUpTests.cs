@@ -38,6 +38,22 @@ public class SignUpTests : AppHost
     }
 
     [Fact]
+    public async Task An_invitation_the_backend_does_not_know_creates_nothing_and_says_so()
+    {
+        var app = Open("signup?cmp=Example%20Supplies&em=new@supplier.example&token=unknown-token&data=welcome-1");
+        app.WaitForElement(".form-group input");
+        Type(app, 0, "Nora");
+        Type(app, 1, "Newman");
+
+        Press(app, "Confirm");
+
+        Written("Please check that you entered your email address correctly.");
+        Assert.DoesNotContain(Contents, v => v.Contains("Thank you for registering"));
+        var contacts = await Data(Manager).GetFromJsonAsync<DT.Contact[]>("tables/Contact");
+        Assert.DoesNotContain(contacts, v => v.EmailAddress == "new@supplier.example");
+    }
+
+    [Fact]
     public async Task An_unknown_invitation_confirms_behind_the_captcha_and_is_postponed()
     {
         var app = Open("signup?em=lee@other.example&token=t-2&data=d-2");

@@ -66,9 +66,8 @@ namespace DraveRa.Insight.Wasm
 
             if (!string.IsNullOrWhiteSpace(queryString) && !string.IsNullOrWhiteSpace(keyToExclude))
             {
-                // Each repeated key is flattened to one pair per value, and ToDictionary throws on
-                // the duplicate key, so "?a=1&a=2" fails here.
-                return QueryHelpers.AddQueryString(url, QueryHelpers.ParseQuery(queryString).Where(v => v.Key != keyToExclude).SelectMany(x => x.Value, (col, value) => new KeyValuePair<string, string>(col.Key, value)).ToDictionary(v => v.Key, v => v.Value));
+                // Each repeated key is flattened to one pair per value, so "?a=1&a=2" keeps both.
+                return QueryHelpers.AddQueryString(url, QueryHelpers.ParseQuery(queryString).Where(v => v.Key != keyToExclude).SelectMany(x => x.Value, (col, value) => new KeyValuePair<string, string?>(col.Key, value)));
             }
             // With no query or no key to exclude, the url is returned untouched, so the current
             // query is not carried over at all.

@@ -71,7 +71,7 @@ internal static class Resources
         /// {0} is used twice, as the mail address in the link and as its text; the href's scheme is
         /// written as HTML character references.
         /// </summary>
-        internal static Messages ErrorContact = new("Optional: email a screen shot to <a href=\"&#109;&#097;&#105;&#108;&#116;&#111;&#058;{0}?Customer Portal Failure\")>{0}</a> so that NORRELIX will be aware of the issue.");
+        internal static Messages ErrorContact = new("Optional: email a screen shot to <a href=\"&#109;&#097;&#105;&#108;&#116;&#111;&#058;{0}?subject=Customer Portal Failure\">{0}</a> so that NORRELIX will be aware of the issue.");
         /// <summary>
         /// {0} takes the button caption and {1} any trailing text; the leading space lets it follow
         /// another message.

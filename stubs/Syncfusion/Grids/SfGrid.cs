@@ -195,7 +195,7 @@ public class SfGrid<TValue> : ComponentBase, IGrid, IDisposable
             {
                 var (items, count) = await manager!.ReadAsync(request);
                 total = count;
-                view = Window(items, request.Skip, request.Take);
+                view = Window(items, 0, int.MaxValue);
                 states.Clear();
                 loaded = true;
             }
@@ -247,8 +247,8 @@ public class SfGrid<TValue> : ComponentBase, IGrid, IDisposable
     }
 
     /// <summary>
-    /// Flattens groups into caption and row entries. A result longer than a page (an adaptor's
-    /// unpaged first read, or local rows) is cut to the page's rows.
+    /// Flattens groups into caption and row entries. Local rows longer than a page are cut to the
+    /// page's rows; an adaptor's rows are shown as it gives them.
     /// </summary>
     private static List<(object, int)> Window(List<object> items, int skip, int take)
     {

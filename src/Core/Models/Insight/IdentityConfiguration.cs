@@ -35,9 +35,10 @@ namespace DraveRa.Core.Models.Insight
         public string ResetAction = "reset-callback";
 
         /// <summary>
-        /// The same state value is sent on every reset request.
+        /// A new state value is made for each read of the settings; the page that sends the reset
+        /// request keeps it in sessionStorage under ResetAction, and the reset callback checks it.
         /// </summary>
-        public string UriState = "12345";
+        public string UriState = Guid.NewGuid().ToString("N");
 
         public bool ValidateAuthority { get; set; }
 

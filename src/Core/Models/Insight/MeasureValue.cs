@@ -32,6 +32,11 @@ public class MeasureValue
     public string CompanyId { get; set; } = String.Empty;
 
     public Measure Measure { get; set; } = new();
+
+    /// <summary>
+    /// A copy of this point, so that one series can change it apart from another.
+    /// </summary>
+    public MeasureValue Copy() => (MeasureValue)MemberwiseClone();
 }
 
 public class MeasureGroup

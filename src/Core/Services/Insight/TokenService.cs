@@ -32,9 +32,10 @@ public class TokenService : BaseBackendService, ITokenService {
   }
 
   /// <summary>
-  /// Adds to the shared client's default headers, so each call adds one more api-token value.
+  /// Sets the api-token of the client's default headers, replacing the one of an earlier call.
   /// </summary>
   private void PrepareRequest(string token) {
+    client.DefaultRequestHeaders.Remove("api-token");
     client.DefaultRequestHeaders.Add("api-token", token);
   }
 }

@@ -378,7 +378,7 @@ namespace DraveRa.Core.Services.Insight
                     },
                     Recommendations = new[] {
                         new FilterItem { Key = "1", Category = "Not Shared", Value = SubstituteEnity("Follow-up with {%PRIMARY_ENTITIES_LOWER%} who have \"Not Shared\" their data.") },
-                        new FilterItem { Key = "2", Category = "Not Shared", Value = SubstituteEnity("Check if NORRELIX has the right {%PRIMARY_ENTITY_LOWER%} contacts for {%PRIMARY_ENTITIES_LOWER%} who have \"Not Started\".") },
+                        new FilterItem { Key = "2", Category = "Not Started", Value = SubstituteEnity("Check if NORRELIX has the right {%PRIMARY_ENTITY_LOWER%} contacts for {%PRIMARY_ENTITIES_LOWER%} who have \"Not Started\".") },
                         new FilterItem { Key = "3", Category = "Incomplete", Value = SubstituteEnity("Ask {%PRIMARY_ENTITIES_LOWER%} with an \"Incomplete\" assessment to complete it.") },
                         new FilterItem { Key = "4", Category = "Complete", Value = SubstituteEnity("Express appreciation to {%PRIMARY_ENTITIES_LOWER%} whose risk assessment is \"Complete\".") },
                         new FilterItem { Key = "5", Category = "No Commitment Date", Value = SubstituteEnity("Ask {%PRIMARY_ENTITIES_LOWER%} with \"No Commit Date\" to enter dates in the NORRELIX Survey website for completing risk prevention actions. Let them know that they can make use of free training, templates, and support from NORRELIX.") }

@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Microsoft.Extensions.Configuration;
+using Microsoft.JSInterop;
 
 using Core.Models.Insight;
 using Core = DraveRa.Core;
@@ -33,6 +34,9 @@ public class Authentication : ComponentBase, IDisposable
 
     [Inject]
     private NavigationManager Navigation { get; set; } = null!;
+
+    [Inject]
+    private IJSRuntime JsRuntime { get; set; } = null!;
 
     [Parameter] public string Action { get; set; } = string.Empty;
     #endregion
@@ -55,9 +59,12 @@ public class Authentication : ComponentBase, IDisposable
         {
             _ = this.Navigation.TryGetQueryValue<string>("state", out var state);
             _ = this.Navigation.TryGetQueryValue<string>("error", out var error);
+            var storage = (IJSInProcessRuntime)this.JsRuntime;
+            var storedState = storage.Invoke<string?>("sessionStorage.getItem", identityConfiguration.ResetAction);
+            storage.InvokeVoid("sessionStorage.removeItem", identityConfiguration.ResetAction);
             // To prevent XSSI attack, validate state against the value we stored in sessionStorage before the password reset request
-            // Response has to contain both state AND error (set to access_denied when user requests password reset) otherwise reject it
-            this.isResetFailed = !identityConfiguration.UriState.Equals(state, StringComparison.Ordinal) ||
+            // Response has to carry that state; an error other than access_denied (a cancelled reset) rejects it
+            this.isResetFailed = string.IsNullOrEmpty(storedState) || !storedState.Equals(state, StringComparison.Ordinal) ||
                                  !string.IsNullOrWhiteSpace(error) &&
                                  !"access_denied".Equals(error,
                                      StringComparison.CurrentCultureIgnoreCase);
@@ -218,6 +225,7 @@ public class Authentication : ComponentBase, IDisposable
                 }
             }
 
+            ((IJSInProcessRuntime)this.JsRuntime).InvokeVoid("sessionStorage.setItem", identityConfiguration.ResetAction, identityConfiguration.UriState);
             this.Navigation.NavigateTo(identityConfiguration.AuthorityResetUri(this.Navigation.BaseUri) +
                                        hint);
         }

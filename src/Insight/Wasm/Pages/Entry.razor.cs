@@ -75,7 +75,14 @@ public class Entry : ComponentBase
   /// <inheritdoc/>
   protected override async Task OnAfterRenderAsync(bool firstRender)
   {
-    if (this.PageContext.IsAuthenticated)
+    // Only the first render fills the boxes or navigates; a later render of this page would
+    // navigate again.
+    if (!firstRender)
+    {
+      return;
+    }
+
+    if (this.PageContext?.IsAuthenticated ?? false)
     {
       if (this.PageContext.UserLicense.IsAcceptanceReqiured)
       {

@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
+using Microsoft.JSInterop;
 using Syncfusion.Blazor.Inputs;
 using DraveRa.Core.Models.Insight;
 using DraveRa.Core.Services.Insight;
@@ -37,11 +38,17 @@ public class SignUp
     [Inject]
     private ITokenService? TokenService { get; set; }
 
+    [Inject]
+    private IJSRuntime? JsRuntime { get; set; }
+
     [Parameter]
     public bool IsProcessing { get; set; }
 
     [Parameter]
     public bool IsSucceeded { get; set; }
+
+    [Parameter]
+    public bool IsFailed { get; set; }
 
     [Parameter]
     public bool IsInvalid { get; set; }
@@ -144,14 +151,17 @@ public class SignUp
                     IdentityConfiguration identityConfiguration = Configuration!.GetSection(typeof(IdentityConfiguration).Name).Get<IdentityConfiguration>();
 
                     // navigate to the new password
+                    ((IJSInProcessRuntime)JsRuntime!).InvokeVoid("sessionStorage.setItem", identityConfiguration.ResetAction, identityConfiguration.UriState);
                     Navigation!.NavigateTo(identityConfiguration.AuthorityResetUri(Navigation!.BaseUri), false);
 
                     return;
                 }
             }
 
+            // Reached when no contact was created: the invitation's token or data is missing, or
+            // the request gave nothing back.
             IsProcessing = false;
-            IsSucceeded = true;
+            IsFailed = true;
 
             StateHasChanged();
         }
@@ -171,8 +181,9 @@ public class SignUp
     }
 
     /// <summary>
-    /// The checks run in a fixed order: processing, then succeeded, then postponed, then unknown
-    /// invitation. Only the first matching state renders, so the flags need no mutual reset.
+    /// The checks run in a fixed order: processing, then succeeded, then failed, then postponed,
+    /// then unknown invitation. Only the first matching state renders, so the flags need no mutual
+    /// reset.
     /// </summary>
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -193,6 +204,16 @@ public class SignUp
             builder.OpenComponent<Shared.MessageBox>(3);
             builder.AddAttribute(4, "IsActionShown", true);
             builder.AddAttribute(5, "Text", Resources.Messages.SignUpSuccess.Value);
+            builder.CloseComponent();
+
+            return;
+        }
+
+        if (IsFailed)
+        {
+            builder.OpenComponent<Shared.MessageBox>(58);
+            builder.AddAttribute(59, "IsActionShown", true);
+            builder.AddAttribute(60, "Text", Resources.Messages.SignUpNoDomain.Value);
             builder.CloseComponent();
 
             return;

@@ -155,8 +155,10 @@ public class FilterAction : ComponentBase
                 TimeZoneInfo.FindSystemTimeZoneById(TimeZoneConverter.TZConvert.WindowsToIana(Filter.Text, "001")),
                 TimeZoneInfo.Local);
 
-            // Filter.Value now holds the local hour in memory only; it is not saved here.
+            // Filter.Value now holds the local hour in memory only; it is not saved here. Text names
+            // the local zone with it, so a later save pairs the hour with its zone.
             Filter.Value = valueTime.Hour;
+            Filter.Text = TimeZoneConverter.TZConvert.IanaToWindows(TimeZoneInfo.Local.Id);
         }
         else
         {

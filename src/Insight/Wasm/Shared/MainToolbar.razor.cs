@@ -178,6 +178,7 @@ namespace DraveRa.Insight.Wasm.Shared
         {
             // The configuration section name is the type name "IdentityConfiguration".
             var idConfig = Configuration.GetSection(typeof(IdentityConfiguration).Name).Get<IdentityConfiguration>();
+            ((IJSInProcessRuntime)JsRuntime).InvokeVoid("sessionStorage.setItem", idConfig.ResetAction, idConfig.UriState);
             Navigation.NavigateTo(idConfig.AuthorityResetUri(Navigation.BaseUri));
         }
 

@@ -88,8 +88,12 @@ namespace DraveRa.Insight.Wasm.Shared
 
             if (searchLayer?.Markers != null)
             {
-                await animateMarkerDrop(searchLayer.Markers[newKey]);
-                await SetupMarkerEvents(searchLayer.Markers[newKey]);
+                // With exactly one pin already there, only an edge pin was added.
+                if (searchLayer.Markers.ContainsKey(newKey))
+                {
+                    await animateMarkerDrop(searchLayer.Markers[newKey]);
+                    await SetupMarkerEvents(searchLayer.Markers[newKey]);
+                }
 
                 if (!string.IsNullOrWhiteSpace(edgeKey))
                 {

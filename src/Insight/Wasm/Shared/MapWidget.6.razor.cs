@@ -26,9 +26,9 @@ namespace DraveRa.Insight.Wasm.Shared
         /// </summary>
         private async Task PrepareForecastAreas(IEnumerable<AreaGroup> groups)
         {
-            // A null or empty input returns before syncing, leaving the shapes already drawn on
-            // the map unchanged.
-            if (groups == null || !groups.Any())
+            // A null input returns before syncing, leaving the shapes already drawn on the map
+            // unchanged; an empty one removes them.
+            if (groups == null)
                 return;
 
             var style = GetShapeStyle<ForecastPolygonContext>(0, 1L);
@@ -86,9 +86,9 @@ namespace DraveRa.Insight.Wasm.Shared
         /// </summary>
         private async Task PrepareIncidentAreas(IEnumerable<AreaGroup> groups)
         {
-            // Returning early here also skips the legend refresh, so the legend keeps its previous
-            // entries.
-            if (groups == null || !groups.Any())
+            // A null input returns early and also skips the legend refresh, so the legend keeps its
+            // previous entries; an empty one removes the areas and hides the legend.
+            if (groups == null)
                 return;
 
             // SyncAsync takes the previous list and the new keyed set, and its result replaces
@@ -140,7 +140,9 @@ namespace DraveRa.Insight.Wasm.Shared
                 });
 
             // The legend is built from the groups as passed in, including areas the geometry
-            // filter dropped.
+            // filter dropped; with no groups it is hidden.
+            if (!groups.Any())
+                await ToggleViewLegend(false);
             await PrepareAreasLegend(groups);
         }
     }

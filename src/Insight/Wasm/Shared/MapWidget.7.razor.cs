@@ -20,8 +20,9 @@ namespace DraveRa.Insight.Wasm.Shared
     {
         private async Task PrepareGeopoliticalAreas(IEnumerable<AreaGroup> groups)
         {
-            // With no groups, nothing is drawn and the legend is left as it is.
-            if (groups == null || !groups.Any())
+            // With no groups, the areas drawn before are removed; the legend, which may be showing
+            // the historical areas, is left as it is.
+            if (groups == null)
                 return;
 
             var so = new Dictionary<string, Action<MouseEvent, string, PolygonListable<AreaPolygonContext>>>()

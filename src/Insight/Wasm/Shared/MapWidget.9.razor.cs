@@ -223,7 +223,7 @@ namespace DraveRa.Insight.Wasm.Shared
 			// early and reuses the trailing closing tag, so header and row stay the same width.
 			var reportsSummary =
 				"<thead><tr>" +
-				"<th>Date</td>" +
+				"<th>Date</th>" +
 				"<th>Disaster</th>" +
 				(incident.TotalSites == 0 ? string.Empty : "<th>Sites in Area</th>") +
 				"</tr></thead>" +

@@ -98,10 +98,11 @@ public class MessageBox : ComponentBase
             if (hasError)
             {
                 // When a button is shown, the retry wording names it: the sign-out label wins over
-                // home when both could apply. Otherwise only the support sentence is shown.
+                // the action's label when both could apply. Otherwise only the support sentence is
+                // shown.
                 await JsRuntime.InvokeVoidAsync("WasmUiHelper.updateContent", "actionText",
                     IsActionShown || IsLogoutShown
-                        ? string.Format(Resources.Messages.ErrorRetry.Value, IsLogoutShown ? Resources.Labels.HeaderLogout : Resources.Labels.HeaderHome, support)
+                        ? string.Format(Resources.Messages.ErrorRetry.Value, IsLogoutShown ? Resources.Labels.HeaderLogout : ActionLabel, support)
                         : support);
             }
             else

@@ -9,7 +9,7 @@ using DraveRa.Core.Views.Inputs.ReCaptcha.Google;
 namespace DraveRa.Insight.Wasm.Shared;
 
 [Authorize]
-public class Recaptcha : ComponentBase
+public class Recaptcha : ComponentBase, IDisposable
 {
     #region Properties
 
@@ -70,10 +70,14 @@ public class Recaptcha : ComponentBase
         // created a single time.
         if (firstRender)
         {
-            // The object reference lets the script call back OnSuccess, OnExpired and OnError.
-            await JsRuntime.InvokeVoidAsync("WasmUiHelper.renderRecaptcha", Id,  Configuration.Value.SiteKey, DotNetObjectReference.Create(this));
+            // The object reference lets the script call back OnSuccess, OnExpired and OnError; it is
+            // kept so that Dispose can release it.
+            reference = DotNetObjectReference.Create(this);
+            await JsRuntime.InvokeVoidAsync("WasmUiHelper.renderRecaptcha", Id,  Configuration.Value.SiteKey, reference);
         }
     }
+
+    public void Dispose() => reference?.Dispose();
 
     /// <summary>
     /// JS interop method for reCAPTCHA successful verification
@@ -118,6 +122,12 @@ public class Recaptcha : ComponentBase
             await ErrorCallback.InvokeAsync(new FailureEventArgs("Verification challenge failed. Please retry."));
         }
     }
+
+    #endregion
+
+    #region Fields
+
+    private DotNetObjectReference<Recaptcha>? reference;
 
     #endregion
 

@@ -431,12 +431,13 @@ namespace DraveRa.Insight.Wasm.Pages.Manager
             columns.AddAttribute(178, "Template", (RenderFragment<object>)(context => toggle =>
             {
                 toggle.OpenElement(179, "label");
-                // This is the read-only view of the flag, styled as disabled. The flag can still
-                // be changed in the EditTemplate below.
+                // This is the read-only view of the flag, styled and set as disabled. The flag can
+                // be changed only in the EditTemplate below.
                 toggle.AddAttribute(180, "class", "toggle disabled");
                 toggle.OpenElement(181, "input");
                 toggle.AddAttribute(182, "type", "checkbox");
                 toggle.AddAttribute(183, "autocomplete", "off");
+                toggle.AddAttribute(196, "disabled", true);
                 toggle.AddAttribute(184, "checked", BindConverter.FormatValue((context as Contact).IsProgramManager));
                 toggle.AddAttribute(185, "onchange", EventCallback.Factory.CreateBinder(this, (bool value) => (context as Contact).IsProgramManager = value, (context as Contact).IsProgramManager));
                 // This tells the diff that the browser itself changes "checked", so the binder

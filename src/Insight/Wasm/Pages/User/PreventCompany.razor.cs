@@ -183,11 +183,11 @@ public partial class PreventCompany : DashboardPage
         var hint = values1.FirstOrDefault()?.ValueHint ?? string.Empty;
 
         // The hint is split at its last ", ". For example, "Region, Site, hours" gives "Region,
-        // Site" and "hours".
+        // Site" and "hours"; a hint without one is kept whole, with no unit.
         var index = hint.LastIndexOf(", ");
 
-        string firstParts = hint[..index];
-        string lastPart = hint[(index + 1)..].Trim();
+        string firstParts = index < 0 ? hint : hint[..index];
+        string lastPart = index < 0 ? string.Empty : hint[(index + 1)..].Trim();
 
         outageMetric.Values1 = values1.Where(v => v.Value1 > 0).Select(v =>
         {
@@ -197,6 +197,8 @@ public partial class PreventCompany : DashboardPage
 
         outageMetric.Values2 = values1.Where(v => v.Value2 > 0).Select(v =>
         {
+          // A copy keeps this hint apart from the one the other series give the same point.
+          v = v.Copy();
           // The unit is singular when Value2 is exactly 1, so "hours" becomes "hour".
           v.ValueHint = $"{firstParts}<br>{(v.Value2 > 1 ? lastPart : lastPart.TrimEnd('s'))}";
           return v;

@@ -53,13 +53,15 @@ namespace DraveRa.Insight.Wasm.Shared.Adaptors
             // The count is fetched once per distinct search key: a new search term, or no count
             // yet, requests the full result unpaged and caches its size as the total.
             var reset = !filters.Equals(last, System.StringComparison.InvariantCultureIgnoreCase) || !count.HasValue;
+            // Sorting needs every row too, so a sorted read is also unpaged.
+            var isSorted = (request.Sorted?.Count ?? 0) > 0;
 
             var mapper = Service.Mapper;
             var data = await Service.GetContact(
                 IsInternal,
                 last,
-                reset ? null : request.Skip,
-                reset ? null : request.Take
+                reset || isSorted ? null : request.Skip,
+                reset || isSorted ? null : request.Take
             );
             var mapped = mapper.Map<IEnumerable<Contact>>(data);
 
@@ -71,9 +73,13 @@ namespace DraveRa.Insight.Wasm.Shared.Adaptors
                 count = mapped!.Count();
             }
 
-            // Sorting runs on the page already returned, so it orders rows within that page only.
-            if ((request.Sorted?.Count ?? 0) > 0)
+            // Sorting runs on the unpaged result, so it orders rows across all pages.
+            if (isSorted)
                 mapped = DataOperations.PerformSorting(mapped, request.Sorted);
+
+            // An unpaged result is cut to the requested page here.
+            if ((reset || isSorted) && request.Take > 0)
+                mapped = mapped.Skip(request.Skip).Take(request.Take);
 
             return request.RequiresCounts
                 ? new DataResult { Result = mapped, Count = count!.Value }

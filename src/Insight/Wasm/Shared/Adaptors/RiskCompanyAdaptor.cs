@@ -40,12 +40,14 @@ public class RiskCompanyAdaptor : DataAdaptor<IDataService>
         // A new search text, or no cached count yet, triggers an unpaged fetch that also sets the
         // total row count.
         bool hasFilterChanged = !filters.Equals(search, StringComparison.InvariantCultureIgnoreCase) || !count.HasValue;
+        // Sorting needs every row too, so a sorted read is also unpaged.
+        bool isSorted = (request.Sorted?.Count ?? 0) > 0;
 
         var mapper = Service.Mapper;
 
         // After a search change, skip and take are sent as null, so that call asks for the whole
         // result to count it.
-        var result = await Service.GetRiskCompany(search, hasFilterChanged ? null : request.Skip, hasFilterChanged ? null : request.Take);
+        var result = await Service.GetRiskCompany(search, hasFilterChanged || isSorted ? null : request.Skip, hasFilterChanged || isSorted ? null : request.Take);
 
         IEnumerable<DraveRa.Core.Models.Insight.RiskCompany> orders = mapper.Map<IEnumerable<DraveRa.Core.Models.Insight.RiskCompany>>(result);
 
@@ -59,10 +61,16 @@ public class RiskCompanyAdaptor : DataAdaptor<IDataService>
             count = orders.Count();
         }
 
-        // Sorting applies only to the rows returned for the current call.
-        if ((request.Sorted?.Count ?? 0) > 0)
+        // Sorting applies to the unpaged result, so it orders rows across all pages.
+        if (isSorted)
         {
             orders = DataOperations.PerformSorting(orders, request.Sorted!);
+        }
+
+        // An unpaged result is cut to the requested page here.
+        if ((hasFilterChanged || isSorted) && request.Take > 0)
+        {
+            orders = orders.Skip(request.Skip).Take(request.Take);
         }
         object re = request.RequiresCounts ? new DataResult() { Result = orders, Count = count!.Value } : orders;
         return re;

@@ -16,6 +16,7 @@ namespace DraveRa.Insight.Wasm.Shared.Adaptors;
 public class SiteFilterAdaptor : DataAdaptor<IDataService>
 {
     private int? count;
+    private string filters = string.Empty;
 
     [Parameter]
     [JsonIgnore]
@@ -36,15 +37,15 @@ public class SiteFilterAdaptor : DataAdaptor<IDataService>
                 filter = request.Where!.First().value?.ToString() ?? string.Empty;
         }
 
-        // The count is taken on the first read only and not refreshed when the filter text
-        // changes.
-        bool hasFilterChanged = !count.HasValue;
+        // The count is taken on the first read and again whenever the filter text changes.
+        bool hasFilterChanged = !filters.Equals(filter, StringComparison.OrdinalIgnoreCase) || !count.HasValue;
 
         // Name matching is a case-insensitive substring test.
         IEnumerable<SiteFilter> result = !string.IsNullOrWhiteSpace(filter) ? Items.Where(v => v.Name.Contains(filter, StringComparison.OrdinalIgnoreCase)) : Items;
 
         if (hasFilterChanged)
         {
+            filters = filter;
             count = result.Count();
         }  
 

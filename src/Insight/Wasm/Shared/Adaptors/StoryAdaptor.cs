@@ -67,6 +67,9 @@ public class StoryAdaptor : DataAdaptor<IDataService>
             // The total is counted only on a search change and reused for later pages, so the
             // grid's page count stays fixed.
             count = orders.Count();
+            // The unpaged result is cut to the requested page here.
+            if (request.Take > 0)
+                orders = orders.Skip(request.Skip).Take(request.Take);
         }
 
         object re = request.RequiresCounts ? new DataResult() { Result = orders, Count = count!.Value } : orders;

@@ -56,6 +56,9 @@ public class UserFilterAdaptor : DataAdaptor<IDataService>
             // The count is taken only on a full fetch, so later paged reads report the cached
             // total rather than the page size.
             count = result.Count();
+            // The unpaged result is cut to the requested page here.
+            if (request.Take > 0)
+                result = result.Skip(request.Skip).Take(request.Take);
         }
 
         if (request.Group is not null)
@@ -73,9 +76,8 @@ public class UserFilterAdaptor : DataAdaptor<IDataService>
                     request.GroupByFormatter);
             }
 
-            // Without RequiresCounts the ungrouped result is returned even when grouping was
-            // requested.
-            return request.RequiresCounts ? new DataResult { Result = groupedResult, Count = count.GetValueOrDefault() } : result;
+            // Without RequiresCounts the grouped rows are returned alone.
+            return request.RequiresCounts ? new DataResult { Result = groupedResult, Count = count.GetValueOrDefault() } : groupedResult;
         }
 
         return request.RequiresCounts ? new DataResult { Result = result, Count = count.GetValueOrDefault() } : result;
