@@ -81,9 +81,20 @@ public abstract class AppHost : BunitContext, IAsyncLifetime
     }
 
     /// <summary>
-    /// The texts the app wrote into the page through WasmUiHelper.updateContent.
+    /// The texts the app wrote into the page through WasmUiHelper.updateContent; the app may write one while they are
+    /// copied, so the copy is tried again.
     /// </summary>
-    protected IEnumerable<string> Contents => JSInterop.Invocations["WasmUiHelper.updateContent"].Select(v => v.Arguments[1]?.ToString() ?? string.Empty);
+    protected IEnumerable<string> Contents
+    {
+        get
+        {
+            while (true)
+            {
+                try { return JSInterop.Invocations["WasmUiHelper.updateContent"].Select(v => v.Arguments[1]?.ToString() ?? string.Empty).ToArray(); }
+                catch (InvalidOperationException) { }
+            }
+        }
+    }
 
     /// <summary>
     /// Clicks or types on the page; a render in between makes the found element stale, so it is tried again.
