@@ -82,7 +82,7 @@ public abstract class AppHost : BunitContext, IAsyncLifetime
 
     /// <summary>
     /// The texts the app wrote into the page through WasmUiHelper.updateContent; the app may write one while they are
-    /// copied, so the copy is tried again.
+    /// copied (the list then fails or shows an empty place), so the copy is tried again.
     /// </summary>
     protected IEnumerable<string> Contents
     {
@@ -91,7 +91,7 @@ public abstract class AppHost : BunitContext, IAsyncLifetime
             while (true)
             {
                 try { return JSInterop.Invocations["WasmUiHelper.updateContent"].Select(v => v.Arguments[1]?.ToString() ?? string.Empty).ToArray(); }
-                catch (InvalidOperationException) { }
+                catch (Exception e) when (e is InvalidOperationException or NullReferenceException) { }
             }
         }
     }
