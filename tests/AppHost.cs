@@ -81,20 +81,26 @@ public abstract class AppHost : BunitContext, IAsyncLifetime
     }
 
     /// <summary>
-    /// The texts the app wrote into the page through WasmUiHelper.updateContent; the app may write one while they are
-    /// copied (the list then fails or shows an empty place), so the copy is tried again.
+    /// A copy of the app's calls to a JS function; the app may call it while they are copied (the list then fails or
+    /// shows an empty place), so the copy is tried again.
     /// </summary>
-    protected IEnumerable<string> Contents
+    protected IReadOnlyList<JSRuntimeInvocation> Invoked(string identifier)
     {
-        get
+        while (true)
         {
-            while (true)
+            try
             {
-                try { return JSInterop.Invocations["WasmUiHelper.updateContent"].Select(v => v.Arguments[1]?.ToString() ?? string.Empty).ToArray(); }
-                catch (Exception e) when (e is InvalidOperationException or NullReferenceException) { }
+                var calls = JSInterop.Invocations[identifier].ToArray();
+                if (calls.All(v => v.Arguments is not null)) return calls;
             }
+            catch (Exception e) when (e is InvalidOperationException or ArgumentException or NullReferenceException) { }
         }
     }
+
+    /// <summary>
+    /// The texts the app wrote into the page through WasmUiHelper.updateContent.
+    /// </summary>
+    protected IEnumerable<string> Contents => Invoked("WasmUiHelper.updateContent").Select(v => v.Arguments[1]?.ToString() ?? string.Empty);
 
     /// <summary>
     /// Clicks or types on the page; a render in between makes the found element stale, so it is tried again.

@@ -62,7 +62,7 @@ public abstract class MapHost : AppHost
     protected static string Arg(JSRuntimeInvocation i, int n) =>
         i.Arguments[n] is JsonElement { ValueKind: JsonValueKind.String } e ? e.GetString() : i.Arguments[n]?.ToString();
 
-    protected IReadOnlyList<JSRuntimeInvocation> Calls(string identifier) => JSInterop.Invocations[identifier];
+    protected IReadOnlyList<JSRuntimeInvocation> Calls(string identifier) => Invoked(identifier);
 
     protected static string Icon(JsonElement options) => options.TryGetProperty("icon", out var v) ? v.GetString() : "";
 
