@@ -317,7 +317,7 @@ namespace DraveRa.Core.Services.Insight
             => GetTableData<GeoGroup>("GeoArea",
                 $"Boundary eq '{boundary}' and GroupId eq {groupId} and MeasureId eq {measureId}");
 
-        public Task<IEnumerable<GeoSummary>> GetAreaSummarById(string areaId, int measureId)
+        public Task<IEnumerable<GeoSummary>> GetAreaSummaryById(string areaId, int measureId)
             => GetTableData<GeoSummary>("GeoSummary", $"AreaId eq '{areaId}' and MeasureId eq {measureId}");
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace DraveRa.Core.Services.Insight
         /// read.
         /// </summary>
         Task<IEnumerable<DataTransfers.SiteFilter>> GetSiteFilters(bool? mode = null);
-        Task<IEnumerable<DataTransfers.SiteFilter>> GetSiteFilterByCategory(string categgory);
+        Task<IEnumerable<DataTransfers.SiteFilter>> GetSiteFilterByCategory(string category);
 
         /// <summary>
         /// Logging calls return only a Task, so a caller learns of success or failure through the
@@ -118,7 +118,7 @@ namespace DraveRa.Core.Services.Insight
         Task<IEnumerable<DataTransfers.ForecastIncident>> GetForecastIncident(string eventId);
         Task<IEnumerable<DataTransfers.GeoIncident>> GetHistoryIncident(string boundary);
         Task<IEnumerable<DataTransfers.GeoGroup>> GetGeoArea(string boundary, int groupId, int measureId);
-        Task<IEnumerable<DataTransfers.GeoSummary>> GetAreaSummarById(string areaId, int measureId);
+        Task<IEnumerable<DataTransfers.GeoSummary>> GetAreaSummaryById(string areaId, int measureId);
         Task<IEnumerable<DataTransfers.GeoSite>> GetGeoSite(string boundary, string eventId);
 
         /// <summary>

@@ -133,7 +133,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 ShapeType.Incident => MarkupIncident(await GetIncidentDetail(context.Id), Resources.Labels.OpenDisaster.Value),
                 ShapeType.Site => MarkupSite(PageContext.UserProfile, await GetSiteDetail(context.Id), Metric.Palette),
                 ShapeType.Forecast => MarkupForecast(await GetForecastDetail(context.Id), Resources.Labels.OpenDisaster.Value),
-                ShapeType.Area => MarkupArea((await DataService.GetAreaSummarById(context.Id, value)).Map<IEnumerable<AreaSummary>>(DataService.Mapper)),
+                ShapeType.Area => MarkupArea((await DataService.GetAreaSummaryById(context.Id, value)).Map<IEnumerable<AreaSummary>>(DataService.Mapper)),
                 _ => string.Empty
             };
         }
