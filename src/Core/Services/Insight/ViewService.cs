@@ -159,7 +159,7 @@ namespace DraveRa.Core.Services.Insight
                                 // needed to achieve ... rating", and 1 with "" gives "1 action
                                 // needed ...".
                                 Id = "impacted",
-                                Title = SubstituteEnity("{%PRIMARY_ENTITY%} Sites Impacted"),
+                                Title = SubstituteEntity("{%PRIMARY_ENTITY%} Sites Impacted"),
                                 Description = "Displays the number of disasters surveyed for impact and sites impacted or unsure",
                                 NoteRegularFormat = "{0:N0} Disasters with Sites in Area, {1:N0} Sites Impacted or Unsure",
                                 Palette = new[] { Palette.Secondary.Value, Palette.High.Value },
@@ -196,7 +196,7 @@ namespace DraveRa.Core.Services.Insight
                             {
                                 Id = "rating",
                                 Title = "BCP Assessment Rating",
-                                Description = SubstituteEnity("Shows the {%PRIMARY_ENTITY_LOWER%} risk assessment's completion status and risk rating"),
+                                Description = SubstituteEntity("Shows the {%PRIMARY_ENTITY_LOWER%} risk assessment's completion status and risk rating"),
                                 NoteHighlightFormat = "The Risk Assessment is",
                                 Palette = Palette.Rating(Palette.Primary),
                                 Reports = new[] { Report.CompanyRiskAssessment },
@@ -209,7 +209,7 @@ namespace DraveRa.Core.Services.Insight
                             {
                                 Id = "mitigation",
                                 Title = "Prevention Actions Open",
-                                Description = SubstituteEnity("Highlights {%PRIMARY_ENTITY_LOWER%} progress in reducing disruption risks by showing the trend in remaining risk prevention actions"),
+                                Description = SubstituteEntity("Highlights {%PRIMARY_ENTITY_LOWER%} progress in reducing disruption risks by showing the trend in remaining risk prevention actions"),
                                 NoteRegularFormat = "{0:N0} action{1} needed to achieve {2} rating",
                                 Palette = new[] { Palette.Primary.Value },
                                 RiskId = RiskType.BCP.Code,
@@ -225,7 +225,7 @@ namespace DraveRa.Core.Services.Insight
                             {
                                 Id = "outage",
                                 Title = "Outage Probability vs Peers",
-                                Description = SubstituteEnity("Compares the annual probability of disruption for the {%PRIMARY_ENTITY_LOWER%} to similar {%PRIMARY_ENTITIES_LOWER%}"),
+                                Description = SubstituteEntity("Compares the annual probability of disruption for the {%PRIMARY_ENTITY_LOWER%} to similar {%PRIMARY_ENTITIES_LOWER%}"),
                                 Palette = new[] { Palette.Primary.Value, Palette.Primary.Value, Palette.Low.Value },
                                 IsLabeled = true,
                                 Measures = new[]
@@ -237,7 +237,7 @@ namespace DraveRa.Core.Services.Insight
                             {
                                 Id = "risks",
                                 Title = "Multi-Risk Assessment Trend",
-                                Description = SubstituteEnity("Shows the trend in risk ratings for each risk category. Source: {%PRIMARY_ENTITY%}, except for Financial, Geo-Political, Natural Disaster & Outage Prediction."),
+                                Description = SubstituteEntity("Shows the trend in risk ratings for each risk category. Source: {%PRIMARY_ENTITY%}, except for Financial, Geo-Political, Natural Disaster & Outage Prediction."),
                                 FileFormat = "pdf",
                                 Measures = new[]
                                 {
@@ -246,20 +246,20 @@ namespace DraveRa.Core.Services.Insight
                             }
                         },
                         Recommendations = new[] {
-                            new FilterItem { Key = "1", Category = "Incomplete", Value = SubstituteEnity("Let the {%PRIMARY_ENTITY_LOWER%} know that it is important to your organization that they complete their risk assessment.") },
-                            new FilterItem { Key = "2", Category = "Not Submitted", Value = SubstituteEnity("Let the {%PRIMARY_ENTITY_LOWER%} know that it is important to your organization that they complete their risk assessment.") },
-                            new FilterItem { Key = "3", Category = "Complete and up-to-date", Value = SubstituteEnity("Thank the {%PRIMARY_ENTITY_LOWER%} for completing the risk assessment and for keeping it up to date.") },
-                            new FilterItem { Key = "4", Category = "Complete but out of date", Value = SubstituteEnity("Ask {%PRIMARY_ENTITY_LOWER%} to bring assessment up-to-date.") },
-                            new FilterItem { Key = "5", Category = "Not Started", Value = SubstituteEnity("Ask {%PRIMARY_ENTITY_LOWER%} to enter dates in the NORRELIX Survey website for completing risk prevention actions. Let them know that they can make use of free training, templates, and support from NORRELIX.") },
-                            new FilterItem { Key = "6", Category = "In Process", Value = SubstituteEnity("Ask {%PRIMARY_ENTITY_LOWER%} to enter dates in the NORRELIX Survey website for completing risk prevention actions. Let them know that they can make use of free training, templates, and support from NORRELIX.") }
+                            new FilterItem { Key = "1", Category = "Incomplete", Value = SubstituteEntity("Let the {%PRIMARY_ENTITY_LOWER%} know that it is important to your organization that they complete their risk assessment.") },
+                            new FilterItem { Key = "2", Category = "Not Submitted", Value = SubstituteEntity("Let the {%PRIMARY_ENTITY_LOWER%} know that it is important to your organization that they complete their risk assessment.") },
+                            new FilterItem { Key = "3", Category = "Complete and up-to-date", Value = SubstituteEntity("Thank the {%PRIMARY_ENTITY_LOWER%} for completing the risk assessment and for keeping it up to date.") },
+                            new FilterItem { Key = "4", Category = "Complete but out of date", Value = SubstituteEntity("Ask {%PRIMARY_ENTITY_LOWER%} to bring assessment up-to-date.") },
+                            new FilterItem { Key = "5", Category = "Not Started", Value = SubstituteEntity("Ask {%PRIMARY_ENTITY_LOWER%} to enter dates in the NORRELIX Survey website for completing risk prevention actions. Let them know that they can make use of free training, templates, and support from NORRELIX.") },
+                            new FilterItem { Key = "6", Category = "In Process", Value = SubstituteEntity("Ask {%PRIMARY_ENTITY_LOWER%} to enter dates in the NORRELIX Survey website for completing risk prevention actions. Let them know that they can make use of free training, templates, and support from NORRELIX.") }
                         },
-                        ReportCategory = SubstituteEnity("{%PRIMARY_ENTITIES%},Crises,Financial")
+                        ReportCategory = SubstituteEntity("{%PRIMARY_ENTITIES%},Crises,Financial")
                     };
                 }
 
                 // Summary view, sharing Id "prevent" with the detail view, so Id alone does not
                 // show which one was built. ReportCategory is a comma-separated list that passes
-                // through SubstituteEnity. If it is split on commas, a PrimaryEntities value
+                // through SubstituteEntity. If it is split on commas, a PrimaryEntities value
                 // containing a comma adds an extra entry. The same holds for the detail view's
                 // list. "multirisk" has a report but no measures.
                 return new Dashboard
@@ -282,8 +282,8 @@ namespace DraveRa.Core.Services.Insight
                             // matches the Category of the last of them.
                             Id = "sharing",
                             Title = "Data Sharing",
-                            Description = SubstituteEnity("{%PRIMARY_ENTITIES_LOWER%} sharing risk assessment data with your organization"),
-                            NoteRegularFormat = SubstituteEnity("{1:N0} of {0:N0} {%PRIMARY_ENTITIES%} Sharing Data, {2:N0} Not Sharing"),
+                            Description = SubstituteEntity("{%PRIMARY_ENTITIES_LOWER%} sharing risk assessment data with your organization"),
+                            NoteRegularFormat = SubstituteEntity("{1:N0} of {0:N0} {%PRIMARY_ENTITIES%} Sharing Data, {2:N0} Not Sharing"),
                             Palette = Palette.Rating(null),
                             IsStacked = true,
                             Group2Drilldown = "DATA_SHARING_RANK",
@@ -301,7 +301,7 @@ namespace DraveRa.Core.Services.Insight
                             Id = "assessment",
                             Title = "Assessment Completion",
                             Description = "risk assessments complete, incomplete, and not started",
-                            NoteRegularFormat = SubstituteEnity("{1:N0} of {0:N0} {%PRIMARY_ENTITIES%} with {3} Data, {2:N0} No Data"),
+                            NoteRegularFormat = SubstituteEntity("{1:N0} of {0:N0} {%PRIMARY_ENTITIES%} with {3} Data, {2:N0} No Data"),
                             Palette = Palette.Rating(null),
                             IsStacked = true,
                             Group1Drilldown = "SURVEY_GROUP_ID",
@@ -320,8 +320,8 @@ namespace DraveRa.Core.Services.Insight
                         {
                             Id = "rating",
                             Title = "Risk Ratings",
-                            Description = SubstituteEnity("{%PRIMARY_ENTITIES_LOWER%} with each risk assessment rating"),
-                            NoteRegularFormat = SubstituteEnity("{0:N0} {%PRIMARY_ENTITIES%} Rated"),
+                            Description = SubstituteEntity("{%PRIMARY_ENTITIES_LOWER%} with each risk assessment rating"),
+                            NoteRegularFormat = SubstituteEntity("{0:N0} {%PRIMARY_ENTITIES%} Rated"),
                             Palette = Palette.Rating(null),
                             RiskId = RiskType.BCP.Code,
                             IsStacked = true,
@@ -339,8 +339,8 @@ namespace DraveRa.Core.Services.Insight
                         {
                             Id = "mitigation",
                             Title = "Risk Prevention Actions",
-                            Description = SubstituteEnity("{%PRIMARY_ENTITIES_LOWER%} compliant, those who entered prevention action commitment date(s), and those with no action commitment dates"),
-                            NoteRegularFormat = SubstituteEnity("{1:N0} of {0:N0} {%PRIMARY_ENTITIES%} Mitigating Risk, {2:N0} Not Mitigating"),
+                            Description = SubstituteEntity("{%PRIMARY_ENTITIES_LOWER%} compliant, those who entered prevention action commitment date(s), and those with no action commitment dates"),
+                            NoteRegularFormat = SubstituteEntity("{1:N0} of {0:N0} {%PRIMARY_ENTITIES%} Mitigating Risk, {2:N0} Not Mitigating"),
                             Palette = Palette.Rating(null),
                             RiskId = RiskType.BCP.Code,
                             IsStacked = true,
@@ -357,9 +357,9 @@ namespace DraveRa.Core.Services.Insight
                         new Metric
                         {
                             Id = "outage",
-                            Title = SubstituteEnity("Annual {%PRIMARY_ENTITY%} Disruptions"),
-                            Description = SubstituteEnity("Estimates the reduction in supply disruptions if all {%PRIMARY_ENTITIES_LOWER%} implement assigned risk prevention actions"),
-                            NoteRegularFormat = SubstituteEnity("{%PRIMARY_ENTITIES%} cut disruptions by completing risk prevention actions"),
+                            Title = SubstituteEntity("Annual {%PRIMARY_ENTITY%} Disruptions"),
+                            Description = SubstituteEntity("Estimates the reduction in supply disruptions if all {%PRIMARY_ENTITIES_LOWER%} implement assigned risk prevention actions"),
+                            NoteRegularFormat = SubstituteEntity("{%PRIMARY_ENTITIES%} cut disruptions by completing risk prevention actions"),
                             Palette = new[] { Palette.Secondary.Value, Palette.Low.Value, Palette.High.Value },
                             IsCounted = false,
                             Reports = new[] { Report.CompanyRiskRatings },
@@ -377,13 +377,13 @@ namespace DraveRa.Core.Services.Insight
                         }
                     },
                     Recommendations = new[] {
-                        new FilterItem { Key = "1", Category = "Not Shared", Value = SubstituteEnity("Follow-up with {%PRIMARY_ENTITIES_LOWER%} who have \"Not Shared\" their data.") },
-                        new FilterItem { Key = "2", Category = "Not Started", Value = SubstituteEnity("Check if NORRELIX has the right {%PRIMARY_ENTITY_LOWER%} contacts for {%PRIMARY_ENTITIES_LOWER%} who have \"Not Started\".") },
-                        new FilterItem { Key = "3", Category = "Incomplete", Value = SubstituteEnity("Ask {%PRIMARY_ENTITIES_LOWER%} with an \"Incomplete\" assessment to complete it.") },
-                        new FilterItem { Key = "4", Category = "Complete", Value = SubstituteEnity("Express appreciation to {%PRIMARY_ENTITIES_LOWER%} whose risk assessment is \"Complete\".") },
-                        new FilterItem { Key = "5", Category = "No Commitment Date", Value = SubstituteEnity("Ask {%PRIMARY_ENTITIES_LOWER%} with \"No Commit Date\" to enter dates in the NORRELIX Survey website for completing risk prevention actions. Let them know that they can make use of free training, templates, and support from NORRELIX.") }
+                        new FilterItem { Key = "1", Category = "Not Shared", Value = SubstituteEntity("Follow-up with {%PRIMARY_ENTITIES_LOWER%} who have \"Not Shared\" their data.") },
+                        new FilterItem { Key = "2", Category = "Not Started", Value = SubstituteEntity("Check if NORRELIX has the right {%PRIMARY_ENTITY_LOWER%} contacts for {%PRIMARY_ENTITIES_LOWER%} who have \"Not Started\".") },
+                        new FilterItem { Key = "3", Category = "Incomplete", Value = SubstituteEntity("Ask {%PRIMARY_ENTITIES_LOWER%} with an \"Incomplete\" assessment to complete it.") },
+                        new FilterItem { Key = "4", Category = "Complete", Value = SubstituteEntity("Express appreciation to {%PRIMARY_ENTITIES_LOWER%} whose risk assessment is \"Complete\".") },
+                        new FilterItem { Key = "5", Category = "No Commitment Date", Value = SubstituteEntity("Ask {%PRIMARY_ENTITIES_LOWER%} with \"No Commit Date\" to enter dates in the NORRELIX Survey website for completing risk prevention actions. Let them know that they can make use of free training, templates, and support from NORRELIX.") }
                     },
-                    ReportCategory = SubstituteEnity("{%PRIMARY_ENTITIES%},Sites")
+                    ReportCategory = SubstituteEntity("{%PRIMARY_ENTITIES%},Sites")
                 };
             }
 
@@ -395,7 +395,7 @@ namespace DraveRa.Core.Services.Insight
             // the note formats. No token occurs inside another: "{%PRIMARY_ENTITY%}" is not part
             // of "{%PRIMARY_ENTITY_LOWER%}" or "{%PRIMARY_ENTITIES%}". The order of the Replace
             // calls therefore does not change the result.
-            string SubstituteEnity(string value)
+            string SubstituteEntity(string value)
             {
                 // Every call reads PrimaryEntity and PrimaryEntities and lowercases them, whether
                 // or not the text holds those tokens. A null profile, PrimaryEntity or
@@ -449,7 +449,7 @@ namespace DraveRa.Core.Services.Insight
                         new Metric
                         {
                             Id = "impacted",
-                            Title = SubstituteEnity("{%PRIMARY_ENTITY%} Sites Impacted"),
+                            Title = SubstituteEntity("{%PRIMARY_ENTITY%} Sites Impacted"),
                             Description = "Displays the number of disasters surveyed for impact and sites impacted or unsure",
                             NoteRegularFormat = "{0:N0} Disasters with Sites in Area, {1:N0} Sites Impacted or Unsure",
                             Palette = new[] { Palette.Secondary.Value, Palette.High.Value },
@@ -488,15 +488,15 @@ namespace DraveRa.Core.Services.Insight
                             Palette = Palette.Rating(Palette.Secondary),
                             Measures = new[]
                             {
-                                new Measure { Id = "1", Title = SubstituteEnity("{%ACTIVITY_PROPERTY%}") },
-                                new Measure { Id = "2", Title = SubstituteEnity("{%COMMODITY_PROPERTY%}") },
-                                new Measure { Id = "3", Title = SubstituteEnity("{%DIVISION_PROPERTY%}") }
+                                new Measure { Id = "1", Title = SubstituteEntity("{%ACTIVITY_PROPERTY%}") },
+                                new Measure { Id = "2", Title = SubstituteEntity("{%COMMODITY_PROPERTY%}") },
+                                new Measure { Id = "3", Title = SubstituteEntity("{%DIVISION_PROPERTY%}") }
                             }
                         }
                     },
                     Recommendations = new[] {
-                        new FilterItem { Key = "1", Value = SubstituteEnity("Review listed disasters daily and contact impacted {%PRIMARY_ENTITIES_LOWER%} to understand the impact on your organization.") },
-                        new FilterItem { Key = "2", Value = SubstituteEnity("Periodically ask {%PRIMARY_ENTITIES_LOWER%} to review emergency contacts in the NORRELIX Survey website and to respond promptly to disaster impact surveys.") },
+                        new FilterItem { Key = "1", Value = SubstituteEntity("Review listed disasters daily and contact impacted {%PRIMARY_ENTITIES_LOWER%} to understand the impact on your organization.") },
+                        new FilterItem { Key = "2", Value = SubstituteEntity("Periodically ask {%PRIMARY_ENTITIES_LOWER%} to review emergency contacts in the NORRELIX Survey website and to respond promptly to disaster impact surveys.") },
                     },
                     ReportCategory = "Crises,Disasters"
                 };
@@ -522,7 +522,7 @@ namespace DraveRa.Core.Services.Insight
                         new Metric
                         {
                             Id = "company",
-                            Title = SubstituteEnity("{%PRIMARY_ENTITY%} News")
+                            Title = SubstituteEntity("{%PRIMARY_ENTITY%} News")
                         },
                         new Metric
                         {
@@ -573,7 +573,7 @@ namespace DraveRa.Core.Services.Insight
                             Id = "public",
                             Title = "Public Financial Risk",
                             Description = "financial risk ratings for public companies",
-                            NoteRegularFormat = SubstituteEnity("{0:N0} {%PRIMARY_ENTITIES%} Rated"),
+                            NoteRegularFormat = SubstituteEntity("{0:N0} {%PRIMARY_ENTITIES%} Rated"),
                             Palette = Palette.Rating(null),
                             RiskId = RiskType.Financial.Code,
                             IsStacked = true,
@@ -590,7 +590,7 @@ namespace DraveRa.Core.Services.Insight
                         {
                             Id = "probability",
                             Title = "Company Financial Risk",
-                            Description = SubstituteEnity("Lists {%PRIMARY_ENTITY_LOWER%}'s current financial health score and annual history"),
+                            Description = SubstituteEntity("Lists {%PRIMARY_ENTITY_LOWER%}'s current financial health score and annual history"),
                             NoteRegularFormat = "Probability of financial stability for the next 12 months",
                             FileFormat = "xlsx",
                             Palette = new[] { Palette.Primary.Value },
