@@ -32,7 +32,7 @@ namespace DraveRa.Core.Services.Insight
         /***************** USER DATA *****************/
 
         public Task<IEnumerable<UserProfile>> GetUserProfile()
-            => GetTableData<UserProfile>("UserProfile", $"DeviceId eq '{"Unknown".ToLower()}'");
+            => GetTableData<UserProfile>("UserProfile", "DeviceId eq 'unknown'");
 
         public Task<IEnumerable<UserLicense>> GetUserLicense()
             => GetTableData<UserLicense>("UserLicense");
@@ -42,7 +42,7 @@ namespace DraveRa.Core.Services.Insight
         /// Id is not used.
         /// </summary>
         public Task UpdateUserLicense(UserLicense userLicense)
-            => SetTableData<UserLicense>("UserLicense", "Unknown".ToLower(), userLicense);
+            => SetTableData<UserLicense>("UserLicense", "unknown", userLicense);
 
         /// <summary>
         /// A blank contactId sends an empty filter, so rows are returned for every contact.
@@ -348,8 +348,7 @@ namespace DraveRa.Core.Services.Insight
             // empty, and an empty table is fetched again on every call.
             if (measureGroup == null || !measureGroup.Any())
             {
-                var measureGroups = await GetMeasureGroup();
-                measureGroup = measureGroups.ToList();
+                measureGroup = (await GetMeasureGroup()).ToList();
             }
 
             return measureGroup;

@@ -14,21 +14,19 @@ public class TokenService : BaseBackendService, ITokenService {
   /// </summary>
   public async Task<string> CreateContact(string token, string firstName, string lastName, string data) {
     PrepareRequest(token);
-    string route = "signup/request";
     ContactRequest req = new() {FirstName = firstName, LastName = lastName, DoCreateUser = true}; 
     // The data string is sent as UTF-8 bytes in Version.
     req.Version = Encoding.UTF8.GetBytes(data);
-    HttpContent? res = await PlaceBackendRequest(route, req, "");
+    HttpContent? res = await PlaceBackendRequest("signup/request", req, "");
     return (res==null)? string.Empty: Encoding.UTF8.GetString(res.ReadAsByteArrayAsync().Result);
   }
 
   public async Task PostponeContact(string token, string firstName, string lastName, string companyName, string referencedBy, string data) {
     PrepareRequest(token);
-    string route = "signup/postpone";
     // DoCreateUser false defers creating the user, unlike CreateContact.
     ContactRequest req = new() {CompanyName = companyName, ReferencedBy = referencedBy, FirstName = firstName, LastName = lastName, DoCreateUser = false}; 
     req.Version = Encoding.UTF8.GetBytes(data);
-    _ = await PlaceBackendRequest(route, req, "");
+    _ = await PlaceBackendRequest("signup/postpone", req, "");
   }
 
   /// <summary>

@@ -310,10 +310,10 @@ namespace DraveRa.Core.Services.Insight
                             SelectedCategory = SurveyGroup.Assessment.Code,
                             Measures = new[]
                             {
-                                new Measure { Id = Measures.CompanySurvey.ToString("D"), Group1Filter = (int)SurveyGroup.Contacts.Value, Category = SurveyGroup.Contacts },
-                                new Measure { Id = Measures.CompanySurvey.ToString("D"), Group1Filter = (int)SurveyGroup.Sites.Value, Category = SurveyGroup.Sites },
-                                new Measure { Id = Measures.CompanySurvey.ToString("D"), Group1Filter = (int)SurveyGroup.Questions.Value, Category = SurveyGroup.Questions },
-                                new Measure { Id = Measures.CompanySurvey.ToString("D"), Group1Filter = (int)SurveyGroup.Assessment.Value, Category = SurveyGroup.Assessment }
+                                new Measure { Id = Measures.CompanySurvey.ToString("D"), Group1Filter = SurveyGroup.Contacts.Value, Category = SurveyGroup.Contacts },
+                                new Measure { Id = Measures.CompanySurvey.ToString("D"), Group1Filter = SurveyGroup.Sites.Value, Category = SurveyGroup.Sites },
+                                new Measure { Id = Measures.CompanySurvey.ToString("D"), Group1Filter = SurveyGroup.Questions.Value, Category = SurveyGroup.Questions },
+                                new Measure { Id = Measures.CompanySurvey.ToString("D"), Group1Filter = SurveyGroup.Assessment.Value, Category = SurveyGroup.Assessment }
                             }
                         },
                         new Metric
