@@ -163,14 +163,14 @@ namespace DraveRa.Core.Services.Insight
         /// </summary>
         public async Task<RenderContent> RenderFile(RenderContext contextData)
         {
-            var jsonData = await PlaceApiRequest("rendering", contextData);
+            var content = await PlaceApiRequest("rendering", contextData);
 
-            return (jsonData != null) ?
+            return (content != null) ?
                 new RenderContent
                 {
-                    FileName = jsonData.Headers?.ContentLocation?.LocalPath,
-                    MediaType = jsonData.Headers?.ContentType?.MediaType,
-                    Content = jsonData.ReadAsByteArrayAsync().Result
+                    FileName = content.Headers?.ContentLocation?.LocalPath,
+                    MediaType = content.Headers?.ContentType?.MediaType,
+                    Content = content.ReadAsByteArrayAsync().Result
                 } :
                 new RenderContent();
         }
