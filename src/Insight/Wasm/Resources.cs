@@ -216,14 +216,14 @@ internal static class Resources
         internal static Labels OpenDisaster = new("Open the details in a separate page");
 
         internal static Labels ShowStory = new("Open the article details");
-        internal static Labels OpenArtcle = new("Open the article in a separate page");
+        internal static Labels OpenArticle = new("Open the article in a separate page");
         /// <summary>
         /// Leading space keeps a gap after a preceding icon or text.
         /// </summary>
-        internal static Labels FullArtcle = new(" Full article");
+        internal static Labels FullArticle = new(" Full article");
 
-        internal static Labels RelevantArtcle = new("Good");
-        internal static Labels IrrelevantArtcle = new("Irrelevant");
+        internal static Labels RelevantArticle = new("Good");
+        internal static Labels IrrelevantArticle = new("Irrelevant");
 
         internal static Labels ResetMap = new("Reset the map to defaults");
         internal static Labels RoadMap = new("Show road map");

@@ -129,7 +129,7 @@ namespace DraveRa.Insight.Wasm.Shared
             // Shape types not listed yield an empty string instead of markup.
             return context.Type switch
             {
-                ShapeType.Entity => MarkupEntity((await DataService.GetStoryByEntity(context.Id)).Map<IEnumerable<Story>>(DataService.Mapper), Resources.Labels.OpenArtcle.Value),
+                ShapeType.Entity => MarkupEntity((await DataService.GetStoryByEntity(context.Id)).Map<IEnumerable<Story>>(DataService.Mapper), Resources.Labels.OpenArticle.Value),
                 ShapeType.Incident => MarkupIncident(await GetIncidentDetail(context.Id), Resources.Labels.OpenDisaster.Value),
                 ShapeType.Site => MarkupSite(PageContext.UserProfile, await GetSiteDetail(context.Id), Metric.Palette),
                 ShapeType.Forecast => MarkupForecast(await GetForecastDetail(context.Id), Resources.Labels.OpenDisaster.Value),
