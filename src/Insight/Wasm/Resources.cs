@@ -266,10 +266,10 @@ internal static class Resources
         internal static Labels PrefixAccmHint = new("Shows the proportion of ");
         internal static Labels PrefixAnalysisHint = new("Analyzes ");
         internal static Labels PrefixTrendHint = new("Highlights trends in ");
-        internal static Labels PrefixdDrilldownHint = new("Run the ");
+        internal static Labels PrefixDrilldownHint = new("Run the ");
 
-        internal static Labels PrefixdSubscribe = new("Subscribe");
-        internal static Labels PrefixdUnsubscribe = new("Unsubscribe");
+        internal static Labels PrefixSubscribe = new("Subscribe");
+        internal static Labels PrefixUnsubscribe = new("Unsubscribe");
     }
 
     internal sealed class Parameters
