@@ -33,7 +33,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
 
         private SfGrid<Story> generalTable;
 
-        private IEnumerable<Story> spolightData = Enumerable.Empty<Story>();
+        private IEnumerable<Story> spotlightData = Enumerable.Empty<Story>();
 
         protected override async Task OnInitializedAsync()
         {
@@ -52,7 +52,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
             // The spotlight list is loaded once, with empty search text over the last quarter. The
             // two grids instead load through StoryAdaptor and can be searched.
             var result = await DataService.GetStoryByGroup(StoryGroup.Spotlight, criteria.Text, criteria.Interval.StartDate, criteria.Interval.EndDate);
-            spolightData = mapper.Map<IEnumerable<Story>>(result);
+            spotlightData = mapper.Map<IEnumerable<Story>>(result);
         }
 
         protected override void OnParametersSet()
@@ -184,7 +184,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
             RenderFragment content = contentBuilder =>
             {
                 contentBuilder.OpenComponent<SfListView<Story>>(25);
-                contentBuilder.AddAttribute(26, "DataSource", spolightData);
+                contentBuilder.AddAttribute(26, "DataSource", spotlightData);
                 contentBuilder.AddAttribute(27, "CssClass", "e-list-template");
                 contentBuilder.AddAttribute(28, "ShowHeader", false);
                 contentBuilder.AddAttribute(29, "Height", "100%");
