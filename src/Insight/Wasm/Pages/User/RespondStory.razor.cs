@@ -48,11 +48,10 @@ namespace DraveRa.Insight.Wasm.Pages.User
             ViewService.SearchPlaceholder = dashboard.SearchPlaceholder;
             
             var criteria = new SearchCriteria(string.Empty, Core.DateInterval.LastQuarter);
-            var mapper = DataService.Mapper;
             // The spotlight list is loaded once, with empty search text over the last quarter. The
             // two grids instead load through StoryAdaptor and can be searched.
             var result = await DataService.GetStoryByGroup(StoryGroup.Spotlight, criteria.Text, criteria.Interval.StartDate, criteria.Interval.EndDate);
-            spotlightData = mapper.Map<IEnumerable<Story>>(result);
+            spotlightData = DataService.Mapper.Map<IEnumerable<Story>>(result);
         }
 
         protected override void OnParametersSet()
@@ -87,8 +86,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
             {
                 // Only an explicit false counts. A null IsRelevant (not yet assessed) and true are
                 // left unstyled.
-                var flag = args.Data.IsRelevant.HasValue && !args.Data.IsRelevant.Value;
-                if (flag)
+                if (args.Data.IsRelevant.HasValue && !args.Data.IsRelevant.Value)
                     args.Cell.AddStyle(new[] { $"background-color:{Resources.Palette.High.Value}10" });
             }
         }
