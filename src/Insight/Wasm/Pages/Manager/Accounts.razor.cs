@@ -84,7 +84,7 @@ namespace DraveRa.Insight.Wasm.Pages.Manager
         {
             // The first delete request on an existing row (IsValid) is cancelled and the dialog
             // opens instead. isClosed then stays false until the dialog closes, so the repeat
-            // request from OnDeletedConfirmed goes through. Rows with IsValid false are deleted
+            // request from OnDeleteConfirmed goes through. Rows with IsValid false are deleted
             // without the dialog.
             if (args.RequestType == Syncfusion.Blazor.Grids.Action.Delete && args.Data.IsValid && isClosed)
             {
@@ -117,7 +117,7 @@ namespace DraveRa.Insight.Wasm.Pages.Manager
         /// sets the flag back to true, and a delete after that would be cancelled and reopen the
         /// dialog.
         /// </summary>
-        private async Task OnDeletedConfirmed()
+        private async Task OnDeleteConfirmed()
         { 
             await (contactTable?.DeleteRecordAsync() ?? Task.CompletedTask);
             await (dialog?.HideAsync() ?? Task.CompletedTask);
@@ -225,7 +225,7 @@ namespace DraveRa.Insight.Wasm.Pages.Manager
                     buttons.OpenComponent<DialogButton>(43);
                     buttons.AddAttribute(44, "IsPrimary", true);
                     buttons.AddAttribute(45, "Content", Resources.Labels.HeaderDelete.Value);
-                    buttons.AddAttribute(46, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnDeletedConfirmed));
+                    buttons.AddAttribute(46, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnDeleteConfirmed));
                     buttons.CloseComponent();
 
                     buttons.OpenComponent<DialogButton>(48);
