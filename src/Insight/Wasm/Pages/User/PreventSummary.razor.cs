@@ -171,13 +171,13 @@ public partial class PreventSummary : DashboardPage, IDisposable
                 // disruptions and 1 is parts with disruptions. A missing row counts as 0.
                 var assessedParts = (decimal)(outageList.FirstOrDefault(v => v.Group1Value == -1)?.Value1 ?? 0);
                 var totalDisruptions = (decimal)(outageList.FirstOrDefault(v => v.Group1Value == 0)?.Value1 ?? 0);
-                var hasDisruptions = (decimal)(outageList.FirstOrDefault(v => v.Group1Value == 1)?.Value1 ?? 0);
+                var disruptedParts = (decimal)(outageList.FirstOrDefault(v => v.Group1Value == 1)?.Value1 ?? 0);
 
                 // share of assessed parts without a disruption
                 var toDate = assessedParts != 0 ? (assessedParts - totalDisruptions) / assessedParts : 0;
 
                 // share of assessed parts without gaps
-                var noGaps = assessedParts != 0 ? (assessedParts - hasDisruptions) / assessedParts : 0;
+                var noGaps = assessedParts != 0 ? (assessedParts - disruptedParts) / assessedParts : 0;
 
                 outageMetric.NoteRegular = outageMetric.NoteRegularFormat;
 
