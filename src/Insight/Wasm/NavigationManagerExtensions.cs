@@ -84,11 +84,11 @@ namespace DraveRa.Insight.Wasm
         /// <returns><c>true</c> if the value was found and parsed.</returns>
         public static bool TryGetQueryValue<T>(this NavigationManager self, string key, out T value)
         {
-            var uri = GetQueryString(self);
+            var queryString = GetQueryString(self);
 
             // ParseQuery accepts the leading "?" and URL-decodes both keys and values before the
             // lookup.
-            if (QueryHelpers.ParseQuery(uri).TryGetValue(key, out var values))
+            if (QueryHelpers.ParseQuery(queryString).TryGetValue(key, out var values))
             {
                 // string 
                 if (typeof(T) == typeof(string))
