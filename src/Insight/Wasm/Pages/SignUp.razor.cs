@@ -175,7 +175,7 @@ public class SignUp
     {
         PropertyInfo? prop = typeof(ContactRequest).GetProperty(columnName);
 
-        DisplayAttribute? attribute = prop?.GetCustomAttribute<DisplayAttribute>() as DisplayAttribute;
+        DisplayAttribute? attribute = prop?.GetCustomAttribute<DisplayAttribute>();
 
         return attribute?.Name ?? string.Empty;
     }

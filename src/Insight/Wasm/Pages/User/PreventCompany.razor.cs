@@ -168,7 +168,7 @@ public partial class PreventCompany : DashboardPage
 
       // A zero BCP entry stands in so the gauge always has one value to draw.
       if (!values1.Any())
-        values1.Add(new MeasureValue { Group2Value = (int)RiskType.BCP.Value, Value1 = 0 });
+        values1.Add(new MeasureValue { Group2Value = RiskType.BCP.Value, Value1 = 0 });
 
       ratingMetric.NoteHighlight = ratingMetric.NoteHighlightFormat;
       ratingMetric.NoteRegular = company.IsCompleted != true ? string.Empty : Strings.FormatWhoWhen(company.SubmittedBy, company.SubmittedOn, Resources.Labels.PrefixSubmitted.Value, System.Globalization.CultureInfo.CurrentCulture);

@@ -530,7 +530,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
                 chart.OpenComponent<ChartLegendSettings>(17);
                 chart.AddAttribute(18, "Alignment", Charts.Alignment.Center);
                 chart.AddAttribute(19, "Position", Charts.LegendPosition.Top);
-                chart.AddAttribute(20, "Padding", (double)dashboard.LegendPadding);
+                chart.AddAttribute(20, "Padding", dashboard.LegendPadding);
                 chart.AddAttribute(21, "ToggleVisibility", false);
                 chart.AddAttribute(22, "Visible", true);
                 chart.AddAttribute(23, "ChildContent", (RenderFragment)(legend =>
@@ -645,7 +645,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
                 chart.AddAttribute(87, "Format", "${point.tooltip}");
                 chart.AddAttribute(88, "Duration", 1d);
                 chart.AddAttribute(89, "Fill", dashboard.TooltipFill);
-                chart.AddAttribute(90, "Opacity", (double)dashboard.TooltipOpacity);
+                chart.AddAttribute(90, "Opacity", dashboard.TooltipOpacity);
                 chart.AddAttribute(91, "ChildContent", (RenderFragment)(tooltip =>
                 {
                     tooltip.OpenComponent<ChartTooltipBorder>(92);
