@@ -33,7 +33,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
 
         private SfGrid<Story> generalTable;
 
-        private IEnumerable<Story> spolightData = Enumerable.Empty<Story>();
+        private IEnumerable<Story> spotlightData = Enumerable.Empty<Story>();
 
         protected override async Task OnInitializedAsync()
         {
@@ -48,11 +48,10 @@ namespace DraveRa.Insight.Wasm.Pages.User
             ViewService.SearchPlaceholder = dashboard.SearchPlaceholder;
             
             var criteria = new SearchCriteria(string.Empty, Core.DateInterval.LastQuarter);
-            var mapper = DataService.Mapper;
             // The spotlight list is loaded once, with empty search text over the last quarter. The
             // two grids instead load through StoryAdaptor and can be searched.
             var result = await DataService.GetStoryByGroup(StoryGroup.Spotlight, criteria.Text, criteria.Interval.StartDate, criteria.Interval.EndDate);
-            spolightData = mapper.Map<IEnumerable<Story>>(result);
+            spotlightData = DataService.Mapper.Map<IEnumerable<Story>>(result);
         }
 
         protected override void OnParametersSet()
@@ -87,8 +86,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
             {
                 // Only an explicit false counts. A null IsRelevant (not yet assessed) and true are
                 // left unstyled.
-                var flag = args.Data.IsRelevant.HasValue && !args.Data.IsRelevant.Value;
-                if (flag)
+                if (args.Data.IsRelevant.HasValue && !args.Data.IsRelevant.Value)
                     args.Cell.AddStyle(new[] { $"background-color:{Resources.Palette.High.Value}10" });
             }
         }
@@ -184,7 +182,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
             RenderFragment content = contentBuilder =>
             {
                 contentBuilder.OpenComponent<SfListView<Story>>(25);
-                contentBuilder.AddAttribute(26, "DataSource", spolightData);
+                contentBuilder.AddAttribute(26, "DataSource", spotlightData);
                 contentBuilder.AddAttribute(27, "CssClass", "e-list-template");
                 contentBuilder.AddAttribute(28, "ShowHeader", false);
                 contentBuilder.AddAttribute(29, "Height", "100%");
