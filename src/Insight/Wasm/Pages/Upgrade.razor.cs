@@ -114,7 +114,7 @@ namespace DraveRa.Insight.Wasm.Pages
                 FileName = link.Length > 1 ? link[1] : link[0]
             }) ?? Task.CompletedTask);
 
-            // Reading unlocks the agreement toggle. See the class built at 206.
+            // Reading unlocks the agreement toggle; see its class in RenderServiceTerms.
             HasUpgradeTermsRead = true;
             StateHasChanged();
         }
