@@ -25,10 +25,10 @@ public partial class MapWidget : ComponentBase, IDisposable
 	const float POLYGON_OPACITY_LOW = 0.25f;
 	const float POLYGON_OPACITY_HIGH = 0.5f;
 	const float POLYGON_OPACITY_MAX = 1.0f;
-	const float POLYLINE_STOKE_OPACITY = 0.75f;
-	const int POLYLINE_STOKE_THICKNESS_THIN = 1;
-	const int POLYLINE_STOKE_THICKNESS_NORMAL = 2;
-	const int POLYLINE_STOKE_THICKNESS_THICK = 3;
+	const float POLYLINE_STROKE_OPACITY = 0.75f;
+	const int POLYLINE_STROKE_THICKNESS_THIN = 1;
+	const int POLYLINE_STROKE_THICKNESS_NORMAL = 2;
+	const int POLYLINE_STROKE_THICKNESS_THICK = 3;
 	ElementReference mapMenu;
 	ElementReference mapAnalysis;
 	ElementReference mapView;
@@ -178,42 +178,42 @@ public partial class MapWidget : ComponentBase, IDisposable
 		// TryAdd leaves an entry already stored under the same (type, key) unchanged, so styles
 		// added earlier are not replaced.
 		shapeStyles.TryAdd((typeof(SearchShapeContext), 0), new ShapeStyle[] {
-			new() { Color = "#0000FF", Width = POLYLINE_STOKE_THICKNESS_NORMAL, Opacity = POLYLINE_STOKE_OPACITY }
+			new() { Color = "#0000FF", Width = POLYLINE_STROKE_THICKNESS_NORMAL, Opacity = POLYLINE_STROKE_OPACITY }
 		});
 		shapeStyles.TryAdd((typeof(ProximityLineContext), 0), new ShapeStyle[] {
-			new() { Color = "#9B9B9B", Width = POLYLINE_STOKE_THICKNESS_THICK, Opacity = POLYLINE_STOKE_OPACITY }
+			new() { Color = "#9B9B9B", Width = POLYLINE_STROKE_THICKNESS_THICK, Opacity = POLYLINE_STROKE_OPACITY }
 		});
 		shapeStyles.TryAdd((typeof(ProximityLineContext), 1), new ShapeStyle[] {
-			new() { Color = "#1A5C7B", Width = POLYLINE_STOKE_THICKNESS_THICK, Opacity = POLYLINE_STOKE_OPACITY }
+			new() { Color = "#1A5C7B", Width = POLYLINE_STROKE_THICKNESS_THICK, Opacity = POLYLINE_STROKE_OPACITY }
 		});
 		shapeStyles.TryAdd((typeof(ForecastPolygonContext), 0), new ShapeStyle[] {
-			new() { Color = "#965BD6", Width = POLYLINE_STOKE_THICKNESS_NORMAL, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_HIGH }
+			new() { Color = "#965BD6", Width = POLYLINE_STROKE_THICKNESS_NORMAL, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_HIGH }
 		});
 		shapeStyles.TryAdd((typeof(ForecastPolygonContext), 1), new ShapeStyle[] {
-			new() { Color = "#747475", Width = POLYLINE_STOKE_THICKNESS_NORMAL, Opacity = POLYGON_OPACITY_MIN, StrokeOpacity = 0.3f }
+			new() { Color = "#747475", Width = POLYLINE_STROKE_THICKNESS_NORMAL, Opacity = POLYGON_OPACITY_MIN, StrokeOpacity = 0.3f }
 		});
 		shapeStyles.TryAdd((typeof(AreaPolygonContext), 0), new ShapeStyle[] {
-			new() { Color = "#9C9FA5", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = POLYGON_OPACITY_MIN, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#747475", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.35f, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#5C5C5F", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.7f, StrokeOpacity = POLYGON_OPACITY_MAX }
+			new() { Color = "#9C9FA5", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = POLYGON_OPACITY_MIN, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#747475", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.35f, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#5C5C5F", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.7f, StrokeOpacity = POLYGON_OPACITY_MAX }
 		});
 		shapeStyles.TryAdd((typeof(AreaPolygonContext), 351), new ShapeStyle[] {
-			new() { Color = "#1C65F6", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = POLYGON_OPACITY_MIN, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#1C65F6", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.35f, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#1C65F6", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.7f, StrokeOpacity = POLYGON_OPACITY_MAX }
+			new() { Color = "#1C65F6", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = POLYGON_OPACITY_MIN, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#1C65F6", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.35f, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#1C65F6", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.7f, StrokeOpacity = POLYGON_OPACITY_MAX }
 		});
 		shapeStyles.TryAdd((typeof(AreaPolygonContext), 353), new ShapeStyle[] {
-			new() { Color = "#FBB23B", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = POLYGON_OPACITY_MIN, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#FBB23B", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.35f, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#FBB23B", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.7f, StrokeOpacity = POLYGON_OPACITY_MAX }
+			new() { Color = "#FBB23B", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = POLYGON_OPACITY_MIN, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#FBB23B", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.35f, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#FBB23B", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.7f, StrokeOpacity = POLYGON_OPACITY_MAX }
 		});
 		shapeStyles.TryAdd((typeof(AreaPolygonContext), 354), new ShapeStyle[] {
-			new() { Color = "#00CC99", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#00FFFF", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#6495ED", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#E3A857", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#738678", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX },
-			new() { Color = "#FF7518", Width = POLYLINE_STOKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX }
+			new() { Color = "#00CC99", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#00FFFF", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#6495ED", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#E3A857", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#738678", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX },
+			new() { Color = "#FF7518", Width = POLYLINE_STROKE_THICKNESS_THIN, Opacity = 0.2f, StrokeOpacity = POLYGON_OPACITY_MAX }
 		});
 	}
 
