@@ -131,7 +131,7 @@ namespace DraveRa.Insight.Wasm.Shared
             FilteredSites.AddRange(siteLayer.Markers.Where(v => v.Value.Context.IsFilteredByCategory).Select(v => v.Value.Context.Id).Distinct());
 
             // Filter site proximity pairs
-            var count = await FilterProximityPairs(ShowingPromixity);
+            var count = await FilterProximityPairs(ShowingProximity);
 
             // Pin search message
             var msg = MarkupSearch("site", FoundSites > 0 ? FoundSites : siteLayer.Markers.Count, FilteredSites.Count);

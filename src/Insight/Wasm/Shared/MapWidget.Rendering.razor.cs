@@ -164,7 +164,7 @@ namespace DraveRa.Insight.Wasm.Shared
             builder.AddMarkupContent(78, "\r\n    ");
 
             builder.OpenElement(79, "div");
-            builder.AddAttribute(80, "class", "menu-control menu-icon subtier-icon" + (ShowingPromixity ? " active" : ""));
+            builder.AddAttribute(80, "class", "menu-control menu-icon subtier-icon" + (ShowingProximity ? " active" : ""));
             builder.AddAttribute(81, "title", Resources.Labels.ShowSiteSubtier);
             builder.AddAttribute(82, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnProximityToggled));
             builder.CloseElement();

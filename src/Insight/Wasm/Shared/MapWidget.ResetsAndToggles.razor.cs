@@ -115,7 +115,7 @@ namespace DraveRa.Insight.Wasm.Shared
 
             AddingSearchPin = false;
             DraggingSearchPin = false;
-            ShowingPromixity = false;
+            ShowingProximity = false;
             await ResetLayer(searchLayer);
             await ToggleInfoBox((ShapeContext)null!);
             await ToggleInfoTip(null);
@@ -273,7 +273,7 @@ namespace DraveRa.Insight.Wasm.Shared
         }
         private async Task ToggleProximityPairs(bool? isKept = null)
         {
-            ShowingPromixity = isKept ?? !ShowingPromixity;
+            ShowingProximity = isKept ?? !ShowingProximity;
             // The proximity lines are loaded from the server only once, for the current view. They
             // start hidden whenever a site filter is active, so the filter can decide which pairs
             // to show.
@@ -281,12 +281,12 @@ namespace DraveRa.Insight.Wasm.Shared
             if (proximityLayer is null)
             {
                 var siteProximity = await DataService.GetSiteProximity(await GetViewPolygon(true), true, true);
-                await PrepareProximityPairs(DataService.Mapper.Map<IEnumerable<MapLine>>(siteProximity), ShowingPromixity && !isFiltered);
+                await PrepareProximityPairs(DataService.Mapper.Map<IEnumerable<MapLine>>(siteProximity), ShowingProximity && !isFiltered);
             }
             if (isFiltered)
             {
                 // A message is shown only when the filter leaves at least one pair.
-                int count = await FilterProximityPairs(ShowingPromixity);
+                int count = await FilterProximityPairs(ShowingProximity);
                 if (count > 0)
                     await ShowMapMessage(MarkupSearch("relationship", count), false);
             }

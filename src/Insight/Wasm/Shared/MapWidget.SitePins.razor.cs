@@ -72,7 +72,7 @@ public partial class MapWidget : ComponentBase, IDisposable
         FoundSites = FilteredSites.Count;
 
         // Proximity lines stay hidden on reset or when proximity display is off.
-        await FilterProximityPairs(!doReset && ShowingPromixity);
+        await FilterProximityPairs(!doReset && ShowingProximity);
 
         // A reset skips the site menu toggle and the category filter.
         if (doReset) return;

@@ -97,7 +97,7 @@ public partial class MapWidget : ComponentBase, IDisposable
 
 	public bool DraggingSearchPin { get; set; }
 
-	public bool ShowingPromixity { get; set; }
+	public bool ShowingProximity { get; set; }
 
 	public bool ShowingViewMenu { get; set; }
 
