@@ -59,7 +59,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 // The edge pin is placed at heading 0 from the location, at the requested
                 // distance, so it starts on the circle's rim.
                 edgeKey = Guid.NewGuid().ToString();
-                (double lat, double lng) = Spherical.ComputeOffset((location.Lat, location.Lng), distance, 0, 4);
+                (double lat, double lng) = Spherical.ComputeOffset((location.Lat, location.Lng), distance, 0, COORD_PRECISION);
 
                 newMarkers.Add(edgeKey, new Tuple<MarkerOptions, SearchMarkerContext>(new MarkerOptions
                 {
@@ -158,7 +158,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 // The circle is approximated by 45 points, one every 8 degrees from 0 to 352.
                 for (int i = 0; i < 360; i += 8)
                 {
-                    (double lat, double lng) = Spherical.ComputeOffset(new(loc.Lat, loc.Lng), distance, i, 4);
+                    (double lat, double lng) = Spherical.ComputeOffset(new(loc.Lat, loc.Lng), distance, i, COORD_PRECISION);
                     locations.Add(new LatLngLiteral(lat, lng));
                 }
             }

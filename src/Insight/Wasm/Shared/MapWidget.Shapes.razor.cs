@@ -327,13 +327,13 @@ namespace DraveRa.Insight.Wasm.Shared
         {
             var bounds = (await GetViewBounds(isFull)).Bounds;
 
-            var north = Math.Round(bounds.North, 4);
-            var south = Math.Round(bounds.South, 4);
+            var north = Math.Round(bounds.North, COORD_PRECISION);
+            var south = Math.Round(bounds.South, COORD_PRECISION);
             // East and west are clamped to LIMIT_LONGITUDE before rounding so a view wider than
             // the world never yields a ring past the limit; north and south are only rounded to
             // four decimals.
-            var east = Math.Round(bounds.East > LIMIT_LONGITUDE ? LIMIT_LONGITUDE : bounds.East, 4);
-            var west = Math.Round(bounds.West < -LIMIT_LONGITUDE ? -LIMIT_LONGITUDE : bounds.West, 4);
+            var east = Math.Round(bounds.East > LIMIT_LONGITUDE ? LIMIT_LONGITUDE : bounds.East, COORD_PRECISION);
+            var west = Math.Round(bounds.West < -LIMIT_LONGITUDE ? -LIMIT_LONGITUDE : bounds.West, COORD_PRECISION);
 
             // Ring order is NE, NW, SW, SE and back to NE, so the closing point repeats the first,
             // as WKT polygons require.
