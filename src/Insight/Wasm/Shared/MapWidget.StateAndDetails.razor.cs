@@ -91,7 +91,7 @@ namespace DraveRa.Insight.Wasm.Shared
 			Center = new LatLngLiteral(30, 0),
 			Restriction = new MapRestriction
 			{
-				LatLngBounds = new LatLngBoundsLiteral { North = 84.99, South = -84.99, East = 179.99, West = -179.99 }, StrictBounds = false
+				LatLngBounds = new LatLngBoundsLiteral { North = LIMIT_LATITUDE, South = -LIMIT_LATITUDE, East = LIMIT_LONGITUDE, West = -LIMIT_LONGITUDE }, StrictBounds = false
 			},
 			Zoom = 2,
 			MinZoom = 2,
