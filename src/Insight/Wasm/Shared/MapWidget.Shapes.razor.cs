@@ -298,7 +298,7 @@ namespace DraveRa.Insight.Wasm.Shared
             {
                 // With no explicit choice, zoom level 2 alone is treated as the whole-world view;
                 // any other zoom uses the live map bounds.
-                isFull = await map.InteropObject.GetZoom() == 2;
+                isFull = await map.InteropObject.GetZoom() == ZOOM_LEVEL1_TO;
             }
 
             if (isFull.Value)
