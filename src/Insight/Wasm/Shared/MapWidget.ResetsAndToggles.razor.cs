@@ -117,7 +117,7 @@ namespace DraveRa.Insight.Wasm.Shared
             DraggingSearchPin = false;
             ShowingProximity = false;
             await ResetLayer(searchLayer);
-            await ToggleInfoBox((ShapeContext)null!);
+            await ToggleInfoBox(null);
             await ToggleInfoTip(null);
             await ToggleSearchPin(false);
             await ToggleSiteMenu(false);
@@ -207,9 +207,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 });
                 await infoBox.Open(map.InteropObject, anchor);
 
-                var tempLocation = location;
-                string tempMarkup = await PrepareShapeDetails(context);
-                await PrepareInfoBox(tempLocation, tempMarkup);
+                await PrepareInfoBox(location, await PrepareShapeDetails(context));
             }
             else if (!string.IsNullOrWhiteSpace(context.Label))
             {

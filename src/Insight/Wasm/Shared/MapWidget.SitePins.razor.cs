@@ -92,7 +92,7 @@ public partial class MapWidget : ComponentBase, IDisposable
         if (shapes == null) return;
 
         // ToDictionary throws on duplicate point ids, so each Id must be unique in the list.
-        var l = await MarkerList<SiteMarkerContext>.SyncAsync(siteLayer, map.JsRuntime,
+        siteLayer = await MarkerList<SiteMarkerContext>.SyncAsync(siteLayer, map.JsRuntime,
             shapes.ToDictionary(e => e.Id,
                 e =>
                 {
@@ -141,8 +141,6 @@ public partial class MapWidget : ComponentBase, IDisposable
                     }
                 }
             });
-
-        siteLayer = l;
 
         // The clusterer and its listeners are created once; later calls only clear and reload its
         // markers, so listeners are not added twice.
