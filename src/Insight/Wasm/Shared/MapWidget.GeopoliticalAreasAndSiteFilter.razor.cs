@@ -25,7 +25,7 @@ namespace DraveRa.Insight.Wasm.Shared
             if (groups == null)
                 return;
 
-            var so = new Dictionary<string, Action<MouseEvent, string, PolygonListable<AreaPolygonContext>>>()
+            var listeners = new Dictionary<string, Action<MouseEvent, string, PolygonListable<AreaPolygonContext>>>()
             {
                 { "click", async (e, key, shape) => await OnInfoBoxOpened(e, shape) },
                 { "mouseover", async (e, key, shape) => await OnInfoTipOpened(e, shape) },
@@ -60,7 +60,7 @@ namespace DraveRa.Insight.Wasm.Shared
 
             // The existing shape list is passed back in, so it is synced against the new options
             // instead of being rebuilt.
-            geopolitAreas = await PolygonList<AreaPolygonContext>.SyncAsync(geopolitAreas, map.JsRuntime, options, so);
+            geopolitAreas = await PolygonList<AreaPolygonContext>.SyncAsync(geopolitAreas, map.JsRuntime, options, listeners);
             await PrepareAreasLegend(groups);
         }
 

@@ -50,8 +50,8 @@ namespace DraveRa.Insight.Wasm.Shared
             LatLngLiteral center = new LatLngLiteral(latitude, longitude);
 
             // Convert from miles to meter
-            int radiusInMeter = radius == 0 ? SEARCH_RADIUS_IN_MILES : radius;
-            var searchRadius = Spherical.ConvertDistance(radiusInMeter, Spherical.DistanceUnit.Mile, Spherical.DistanceUnit.Meter, 3);
+            int radiusInMiles = radius == 0 ? SEARCH_RADIUS_IN_MILES : radius;
+            var searchRadius = Spherical.ConvertDistance(radiusInMiles, Spherical.DistanceUnit.Mile, Spherical.DistanceUnit.Meter, 3);
 
             await PrepareSearchPin(center, searchRadius, true);
             await FindSitePoints(eventId);

@@ -164,9 +164,9 @@ namespace DraveRa.Insight.Wasm.Shared
             }
             else
             {
-                foreach (KeyValuePair<string, MarkerListable<SearchMarkerContext>> loc2 in markers)
+                foreach (KeyValuePair<string, MarkerListable<SearchMarkerContext>> marker in markers)
                 {
-                    locations.Add(loc2.Value.Context.Position);
+                    locations.Add(marker.Value.Context.Position);
                 }
             }
 
