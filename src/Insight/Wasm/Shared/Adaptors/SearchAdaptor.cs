@@ -36,10 +36,7 @@ public class SearchAdaptor : DataAdaptor<IDataService>
         }
 
         // The count covers the whole list, since nothing is paged here.
-        object re = request.RequiresCounts ? new DataResult() { Result = items, Count = items.Count() } : items;
-
-
-        return re;
+        return request.RequiresCounts ? new DataResult() { Result = items, Count = items.Count() } : items;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

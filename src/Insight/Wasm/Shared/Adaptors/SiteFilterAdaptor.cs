@@ -49,9 +49,7 @@ public class SiteFilterAdaptor : DataAdaptor<IDataService>
             count = result.Count();
         }  
 
-        object re = request.RequiresCounts ? new DataResult() { Result = result, Count = count!.Value } : result;
-
-        return re;
+        return request.RequiresCounts ? new DataResult() { Result = result, Count = count!.Value } : result;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -72,9 +72,7 @@ public class StoryAdaptor : DataAdaptor<IDataService>
                 orders = orders.Skip(request.Skip).Take(request.Take);
         }
 
-        object re = request.RequiresCounts ? new DataResult() { Result = orders, Count = count!.Value } : orders;
-
-        return re;
+        return request.RequiresCounts ? new DataResult() { Result = orders, Count = count!.Value } : orders;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
