@@ -49,7 +49,7 @@ public class RiskCompanyAdaptor : DataAdaptor<IDataService>
         // result to count it.
         var result = await Service.GetRiskCompany(search, hasFilterChanged || isSorted ? null : request.Skip, hasFilterChanged || isSorted ? null : request.Take);
 
-        IEnumerable<DraveRa.Core.Models.Insight.RiskCompany> orders = mapper.Map<IEnumerable<DraveRa.Core.Models.Insight.RiskCompany>>(result);
+        IEnumerable<DraveRa.Core.Models.Insight.RiskCompany> companies = mapper.Map<IEnumerable<DraveRa.Core.Models.Insight.RiskCompany>>(result);
 
         mapper = null;
 
@@ -58,21 +58,21 @@ public class RiskCompanyAdaptor : DataAdaptor<IDataService>
             filters = search;
             // The total is counted only on a search change and reused for later pages, so the
             // grid's page count stays fixed.
-            count = orders.Count();
+            count = companies.Count();
         }
 
         // Sorting applies to the unpaged result, so it orders rows across all pages.
         if (isSorted)
         {
-            orders = DataOperations.PerformSorting(orders, request.Sorted!);
+            companies = DataOperations.PerformSorting(companies, request.Sorted!);
         }
 
         // An unpaged result is cut to the requested page here.
         if ((hasFilterChanged || isSorted) && request.Take > 0)
         {
-            orders = orders.Skip(request.Skip).Take(request.Take);
+            companies = companies.Skip(request.Skip).Take(request.Take);
         }
-        return request.RequiresCounts ? new DataResult() { Result = orders, Count = count!.Value } : orders;
+        return request.RequiresCounts ? new DataResult() { Result = companies, Count = count!.Value } : companies;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

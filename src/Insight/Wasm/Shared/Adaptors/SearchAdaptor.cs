@@ -29,10 +29,10 @@ public class SearchAdaptor : DataAdaptor<IDataService>
         // Blank or missing text skips the service call and returns an empty list.
         if (!string.IsNullOrWhiteSpace(searchBy))
         {
-            var orders = (await Service.GetCompany(searchBy));
+            var companies = (await Service.GetCompany(searchBy));
 
             // Results are ordered by name, with the company id kept as the key.
-            items = orders.Select(v => new ListItem { Key = v.Id, Value = v.Name }).OrderBy(v => v.Value);
+            items = companies.Select(v => new ListItem { Key = v.Id, Value = v.Name }).OrderBy(v => v.Value);
         }
 
         // The count covers the whole list, since nothing is paged here.

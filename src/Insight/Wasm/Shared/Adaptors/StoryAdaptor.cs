@@ -57,7 +57,7 @@ public class StoryAdaptor : DataAdaptor<IDataService>
             hasFilterChanged ? null : request.Skip,
             hasFilterChanged ? null : request.Take);
 
-        IEnumerable<Story> orders = mapper.Map<IEnumerable<Story>>(result);
+        IEnumerable<Story> stories = mapper.Map<IEnumerable<Story>>(result);
 
         mapper = null;
 
@@ -66,13 +66,13 @@ public class StoryAdaptor : DataAdaptor<IDataService>
             filters = search;
             // The total is counted only on a search change and reused for later pages, so the
             // grid's page count stays fixed.
-            count = orders.Count();
+            count = stories.Count();
             // The unpaged result is cut to the requested page here.
             if (request.Take > 0)
-                orders = orders.Skip(request.Skip).Take(request.Take);
+                stories = stories.Skip(request.Skip).Take(request.Take);
         }
 
-        return request.RequiresCounts ? new DataResult() { Result = orders, Count = count!.Value } : orders;
+        return request.RequiresCounts ? new DataResult() { Result = stories, Count = count!.Value } : stories;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
