@@ -31,13 +31,10 @@ namespace DraveRa.Insight.Wasm.Shared.Adaptors
         {
             var data = new List<Disaster>();
 
-            var inMapper = Service.Mapper;
-            var outMapper = Service.Mapper;
-            var incidents = inMapper.Map<IEnumerable<Disaster>>(outMapper.Map<IEnumerable<Incident>>(await Service.GetIncidentCurrent()));
+            var mapper = Service.Mapper;
+            var incidents = mapper.Map<IEnumerable<Disaster>>(mapper.Map<IEnumerable<Incident>>(await Service.GetIncidentCurrent()));
 
-            inMapper = Service.Mapper;
-            outMapper = Service.Mapper;
-            var forecasts = inMapper.Map<IEnumerable<Disaster>>(outMapper.Map<IEnumerable<Forecast>>(await Service.GetForecastCurrent()));
+            var forecasts = mapper.Map<IEnumerable<Disaster>>(mapper.Map<IEnumerable<Forecast>>(await Service.GetForecastCurrent()));
 
             // Union drops duplicates by the Disaster type's equality, so an item present in both
             // lists appears once.
