@@ -85,16 +85,16 @@ public class UserFilterAdaptor : DataAdaptor<IDataService>
 
     #endregion
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
         // Cascades this adaptor instance to the child content so nested components can reach it.
-        __builder.OpenComponent<CascadingValue<UserFilterAdaptor>>(0);
-        __builder.AddAttribute(1, "Value", this);
-        __builder.AddAttribute(2, "ChildContent", (RenderFragment)((__builder2) => {
-            __builder2.AddContent(3, ChildContent);
+        builder.OpenComponent<CascadingValue<UserFilterAdaptor>>(0);
+        builder.AddAttribute(1, "Value", this);
+        builder.AddAttribute(2, "ChildContent", (RenderFragment)((childBuilder) => {
+            childBuilder.AddContent(3, ChildContent);
         }
         ));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     #region Fields

@@ -9,7 +9,7 @@ public class _Imports : ComponentBase
     /// <summary>
     /// Renders nothing.
     /// </summary>
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
     }
 }
