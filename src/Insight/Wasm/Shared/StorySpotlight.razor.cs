@@ -66,7 +66,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 // Dashboard is dereferenced with no null check, so this component needs the
                 // Dashboard parameter set.
                 builder.AddAttribute(10, "style", $"font-size:{Dashboard.TitleSize};");
-                builder.AddAttribute(11, "title", (object)Resources.Labels.OpenArtcle);
+                builder.AddAttribute(11, "title", Resources.Labels.OpenArtcle);
                 builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnStoryShown(Story)));
                 builder.AddContent(13, Story.Description);
                 builder.CloseElement();
