@@ -236,7 +236,7 @@ namespace DraveRa.Insight.Wasm.Shared
                     template.AddAttribute(15, "CssClass", "e-flat");
                     template.AddAttribute(16, "IconCss", "main-icon back-icon");
                     template.AddAttribute(17, "HtmlAttributes", new Dictionary<string, object>() { { "title", Resources.Labels.BackToSummary } });
-                    template.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(OnBackClicked)));
+                    template.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnBackClicked));
                     template.CloseComponent();
                 }
 
@@ -245,7 +245,7 @@ namespace DraveRa.Insight.Wasm.Shared
                     template.OpenComponent<SfButton>(19);
                     template.AddAttribute(20, "CssClass", "e-flat");
                     template.AddAttribute(21, "IconCss", "main-icon search-icon");
-                    template.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(OnSearchFocused)));
+                    template.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnSearchFocused));
                     template.CloseComponent();
 
                     template.OpenComponent<SfAutoComplete<string, ListItem>>(23);
@@ -281,7 +281,7 @@ namespace DraveRa.Insight.Wasm.Shared
                         search.CloseComponent();
 
                         search.OpenComponent<AutoCompleteEvents<string, ListItem>>(39);
-                        search.AddAttribute(40, "ValueChange", EventCallback.Factory.Create<ChangeEventArgs<string, ListItem>>(this, new Action<ChangeEventArgs<string, ListItem>>(OnSearchChanged)));
+                        search.AddAttribute(40, "ValueChange", EventCallback.Factory.Create<ChangeEventArgs<string, ListItem>>(this, OnSearchChanged));
                         search.CloseComponent();
                     }));
                     // The captured reference lets OnSearchFocused move focus to the box from the
@@ -317,7 +317,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 template.AddAttribute(55, "IconCss", $"main-icon {(ViewService.IsPrimaryView ? "table-icon" : "donut-icon")}");
                 template.AddAttribute(56, "IsToggle", true);
                 template.AddAttribute(57, "HtmlAttributes", new Dictionary<string, object>() { { "title", string.Format(Resources.Labels.ViewType.Value, (ViewService.IsPrimaryView ? "table" : "summary")) } });
-                template.AddAttribute(58, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(OnViewTypeToggled)));
+                template.AddAttribute(58, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnViewTypeToggled));
                 template.CloseComponent();
             }));
             builder.CloseComponent();
@@ -373,7 +373,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 template.AddAttribute(89, "IconCss", "main-icon fullscreen-icon");
                 template.AddAttribute(90, "HtmlAttributes", new Dictionary<string, object>() { { "title", Resources.Labels.FullScreen } });
                 template.AddAttribute(91, "Disabled", isFullScreenDisabled);
-                template.AddAttribute(92, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(OnFullScreenToggled)));
+                template.AddAttribute(92, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnFullScreenToggled));
                 template.CloseComponent();
             }));
             builder.CloseComponent();
@@ -458,7 +458,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 template.AddAttribute(144, "CssClass", "e-flat");
                 template.AddAttribute(145, "IconCss", "main-icon password-icon");
                 template.AddAttribute(146, "HtmlAttributes", new Dictionary<string, object>() { { "title", Resources.Labels.ResetPassword } });
-                template.AddAttribute(147, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(OnPasswordReset)));
+                template.AddAttribute(147, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnPasswordReset));
                 template.CloseComponent();
             }));
             builder.CloseComponent();
@@ -471,7 +471,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 template.AddAttribute(154, "CssClass", "e-flat");
                 template.AddAttribute(155, "IconCss", "main-icon logout-icon");
                 template.AddAttribute(156, "HtmlAttributes", new Dictionary<string, object>() { { "title", Resources.Labels.Logout } });
-                template.AddAttribute(157, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(OnLogoutStarted)));
+                template.AddAttribute(157, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnLogoutStarted));
                 template.CloseComponent();
             }));
             builder.CloseComponent();
