@@ -29,17 +29,14 @@ public class SearchAdaptor : DataAdaptor<IDataService>
         // Blank or missing text skips the service call and returns an empty list.
         if (!string.IsNullOrWhiteSpace(searchBy))
         {
-            var orders = (await Service.GetCompany(searchBy));
+            var companies = (await Service.GetCompany(searchBy));
 
             // Results are ordered by name, with the company id kept as the key.
-            items = orders.Select(v => new ListItem { Key = v.Id, Value = v.Name }).OrderBy(v => v.Value);
+            items = companies.Select(v => new ListItem { Key = v.Id, Value = v.Name }).OrderBy(v => v.Value);
         }
 
         // The count covers the whole list, since nothing is paged here.
-        object re = request.RequiresCounts ? new DataResult() { Result = items, Count = items.Count() } : items;
-
-
-        return re;
+        return request.RequiresCounts ? new DataResult() { Result = items, Count = items.Count() } : items;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

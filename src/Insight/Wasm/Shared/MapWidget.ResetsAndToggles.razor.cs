@@ -50,8 +50,8 @@ namespace DraveRa.Insight.Wasm.Shared
             LatLngLiteral center = new LatLngLiteral(latitude, longitude);
 
             // Convert from miles to meter
-            int radiusInMeter = radius == 0 ? SEARCH_RADIUS_IN_MILES : radius;
-            var searchRadius = Spherical.ConvertDistance(radiusInMeter, Spherical.DistanceUnit.Mile, Spherical.DistanceUnit.Meter, 3);
+            int radiusInMiles = radius == 0 ? SEARCH_RADIUS_IN_MILES : radius;
+            var searchRadius = Spherical.ConvertDistance(radiusInMiles, Spherical.DistanceUnit.Mile, Spherical.DistanceUnit.Meter, 3);
 
             await PrepareSearchPin(center, searchRadius, true);
             await FindSitePoints(eventId);
@@ -115,9 +115,9 @@ namespace DraveRa.Insight.Wasm.Shared
 
             AddingSearchPin = false;
             DraggingSearchPin = false;
-            ShowingPromixity = false;
+            ShowingProximity = false;
             await ResetLayer(searchLayer);
-            await ToggleInfoBox((ShapeContext)null!);
+            await ToggleInfoBox(null);
             await ToggleInfoTip(null);
             await ToggleSearchPin(false);
             await ToggleSiteMenu(false);
@@ -207,9 +207,7 @@ namespace DraveRa.Insight.Wasm.Shared
                 });
                 await infoBox.Open(map.InteropObject, anchor);
 
-                var tempLocation = location;
-                string tempMarkup = await PrepareShapeDetails(context);
-                await PrepareInfoBox(tempLocation, tempMarkup);
+                await PrepareInfoBox(location, await PrepareShapeDetails(context));
             }
             else if (!string.IsNullOrWhiteSpace(context.Label))
             {
@@ -273,7 +271,7 @@ namespace DraveRa.Insight.Wasm.Shared
         }
         private async Task ToggleProximityPairs(bool? isKept = null)
         {
-            ShowingPromixity = isKept ?? !ShowingPromixity;
+            ShowingProximity = isKept ?? !ShowingProximity;
             // The proximity lines are loaded from the server only once, for the current view. They
             // start hidden whenever a site filter is active, so the filter can decide which pairs
             // to show.
@@ -281,12 +279,12 @@ namespace DraveRa.Insight.Wasm.Shared
             if (proximityLayer is null)
             {
                 var siteProximity = await DataService.GetSiteProximity(await GetViewPolygon(true), true, true);
-                await PrepareProximityPairs(DataService.Mapper.Map<IEnumerable<MapLine>>(siteProximity), ShowingPromixity && !isFiltered);
+                await PrepareProximityPairs(DataService.Mapper.Map<IEnumerable<MapLine>>(siteProximity), ShowingProximity && !isFiltered);
             }
             if (isFiltered)
             {
                 // A message is shown only when the filter leaves at least one pair.
-                int count = await FilterProximityPairs(ShowingPromixity);
+                int count = await FilterProximityPairs(ShowingProximity);
                 if (count > 0)
                     await ShowMapMessage(MarkupSearch("relationship", count), false);
             }

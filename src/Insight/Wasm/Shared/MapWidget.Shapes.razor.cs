@@ -298,7 +298,7 @@ namespace DraveRa.Insight.Wasm.Shared
             {
                 // With no explicit choice, zoom level 2 alone is treated as the whole-world view;
                 // any other zoom uses the live map bounds.
-                isFull = await map.InteropObject.GetZoom() == 2;
+                isFull = await map.InteropObject.GetZoom() == ZOOM_LEVEL1_TO;
             }
 
             if (isFull.Value)
@@ -327,13 +327,13 @@ namespace DraveRa.Insight.Wasm.Shared
         {
             var bounds = (await GetViewBounds(isFull)).Bounds;
 
-            var north = Math.Round(bounds.North, 4);
-            var south = Math.Round(bounds.South, 4);
+            var north = Math.Round(bounds.North, COORD_PRECISION);
+            var south = Math.Round(bounds.South, COORD_PRECISION);
             // East and west are clamped to LIMIT_LONGITUDE before rounding so a view wider than
             // the world never yields a ring past the limit; north and south are only rounded to
             // four decimals.
-            var east = Math.Round(bounds.East > LIMIT_LONGITUDE ? LIMIT_LONGITUDE : bounds.East, 4);
-            var west = Math.Round(bounds.West < -LIMIT_LONGITUDE ? -LIMIT_LONGITUDE : bounds.West, 4);
+            var east = Math.Round(bounds.East > LIMIT_LONGITUDE ? LIMIT_LONGITUDE : bounds.East, COORD_PRECISION);
+            var west = Math.Round(bounds.West < -LIMIT_LONGITUDE ? -LIMIT_LONGITUDE : bounds.West, COORD_PRECISION);
 
             // Ring order is NE, NW, SW, SE and back to NE, so the closing point repeats the first,
             // as WKT polygons require.
