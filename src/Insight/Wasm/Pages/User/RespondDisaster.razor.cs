@@ -51,7 +51,7 @@ namespace DraveRa.Insight.Wasm.Pages.User
 		/// The override is empty, so the page renders nothing of its own. The layout and
 		/// ViewService flags supply what the user sees.
 		/// </summary>
-		protected override void BuildRenderTree(RenderTreeBuilder __builder)
+		protected override void BuildRenderTree(RenderTreeBuilder builder)
 		{
 		}
 
