@@ -220,25 +220,25 @@ namespace DraveRa.Insight.Wasm.Shared
                 {
                     marker = geo.AsT0;
                     location = geo.AsT0.Context.Position;
-                    draggable = geo.AsT0.Context.Dragable;
+                    draggable = geo.AsT0.Context.Draggable;
                 }
                 else if (geo.IsT1)
                 {
                     marker = geo.AsT1;
                     location = geo.AsT1.Context.Position;
-                    draggable = geo.AsT1.Context.Dragable;
+                    draggable = geo.AsT1.Context.Draggable;
                 }
                 else if (geo.IsT2)
                 {
                     marker = geo.AsT2;
                     location = geo.AsT2.Context.Position;
-                    draggable = geo.AsT2.Context.Dragable;
+                    draggable = geo.AsT2.Context.Draggable;
                 }
                 else if (geo.IsT3)
                 {
                     marker = geo.AsT3;
                     location = geo.AsT3.Context.Position;
-                    draggable = geo.AsT3.Context.Dragable;
+                    draggable = geo.AsT3.Context.Draggable;
                 }
             }
 

@@ -27,22 +27,22 @@ public abstract class ShapeContext : BaseShapeContext
 /// </summary>
 public abstract class MarkerShapeContext : ShapeContext
 {
-    protected MarkerShapeContext(string id, LatLngLiteral position, bool dragable = false)
+    protected MarkerShapeContext(string id, LatLngLiteral position, bool draggable = false)
     {
         Id = id;
         Position = position;
-        Dragable = dragable;
+        Draggable = draggable;
     }
 
     public LatLngLiteral Position { get; set; }
 
-    public bool Dragable { get; }
+    public bool Draggable { get; }
 }
 
 /// <summary>
 /// A search pin; the first one (order 0) is the centre, the others the edge or the corners.
 /// </summary>
-public class SearchMarkerContext(int order, LatLngLiteral position, bool dragable) : MarkerShapeContext(order.ToString(), position, dragable)
+public class SearchMarkerContext(int order, LatLngLiteral position, bool draggable) : MarkerShapeContext(order.ToString(), position, draggable)
 {
     public bool IsFirst => order == 0;
 
