@@ -258,13 +258,13 @@ public partial class MapWidget : ComponentBase, IDisposable
         {
             // An empty FilteredSites shows every polyline while isSet is true, instead of hiding
             // them all.
-            var flag = isSet && (FilteredSites.Count == 0 || FilteredSites.Any(s =>
+            var isVisible = isSet && (FilteredSites.Count == 0 || FilteredSites.Any(s =>
                 s.Equals(v.Value.Context.FromId, StringComparison.Ordinal)));
             // The count is taken inside the ToDictionary selector, so it is complete once
             // SetVisibles receives the dictionary.
-            if (flag) filtered++;
+            if (isVisible) filtered++;
 
-            return (object?)flag;
+            return (object?)isVisible;
         }));
 
         return filtered;
